@@ -1,0 +1,83 @@
+using ObvaLin.Core;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ObvaLin
+{
+    public class HatPopup : RolloutPopup
+    {
+        public Transform blockContainer;
+        public float blockSpacing;
+        public HatPopupBlock blockPrototype;
+        public PPSpriteButton buyResButton;
+        public ResourceBuyPopup resourceBuyPopupPrototype;
+        private Transform[] _slots;
+        public ManInfo manInfo;
+
+        /// <summary>
+        /// Lists the hats this worker can wear, ordered by level, as rows stacked downward.
+        /// </summary>
+        protected override void OnConfigureContent()
+        {
+            Vector3 localPosition = this.top.transform.localPosition;
+            // Moves the top part 2 units nearer the camera so it draws over the rows.
+            localPosition.z -= 2f;
+            this.top.transform.localPosition = localPosition;
+            this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
+            Vector3 zero = Vector3.zero;
+            // Holds at most 6 slots; more than 6 suitable hats would overflow it.
+            this._slots = new Transform[6];
+            List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>((IEnumerable<ObvaLin.GameData.Tables.Hat>)ObvaLin.GameData.Tables.hats);
+            hatList.Sort((Comparison<ObvaLin.GameData.Tables.Hat>)((x, y) => x.level.CompareTo(y.level)));
+            // Goes from the end so RemoveAt does not shift entries still to be checked.
+            for (int index = hatList.Count - 1; index >= 0; --index)
+            {
+                ObvaLin.GameData.Tables.Hat.HatType type = hatList[index].type;
+                if (type != ObvaLin.GameData.Tables.Hat.HatType.Both && (type != ObvaLin.GameData.Tables.Hat.HatType.Man || this.manInfo.gender != ManInfo.Gender.Boy) && (type != ObvaLin.GameData.Tables.Hat.HatType.Woman || this.manInfo.gender != ManInfo.Gender.Girl))
+                    hatList.RemoveAt(index);
+            }
+            for (int index = 0; index < hatList.Count; ++index)
+            {
+                HatPopupBlock hatPopupBlock = (HatPopupBlock)UnityEngine.Object.Instantiate((UnityEngine.Object)this.blockPrototype);
+                hatPopupBlock.Configure(this, hatList[index], this.manInfo);
+                Transform transform = hatPopupBlock.transform;
+                transform.parent = this.blockContainer;
+                transform.localPosition = zero;
+                transform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
+                this._slots[index] = transform;
+                zero.y -= this.blockSpacing;
+                // A small z step per row keeps overlapping rows in a fixed draw order.
+                zero.z -= 0.01f;
+            }
+            // In tutorial stage 9 the guide is shown to explain hats.
+            if (GameCore.current.tutorialData.stage != 9)
+                return;
+            MainGame.current.tutorial.ShowAnnaIfNeeded();
+        }
+
+        public void OnBuyResTap(PPButtonBase b)
+        {
+            // Closing and buying are blocked during tutorial stage 9 so the player stays on this
+            // step.
+            if (GameCore.current.tutorialData.stage == 9)
+                return;
+            this.Close();
+            MainGame.current.currentFullScreenPopup = (PopupBase)UnityEngine.Object.Instantiate((UnityEngine.Object)this.resourceBuyPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
+            (MainGame.current.currentFullScreenPopup as ResourceBuyPopup).manInfoFromLastPopup = this.manInfo;
+        }
+
+        protected override void OnOpen()
+        {
+            this.isLocked = false;
+            this.closeButton.Tap = new Action<PPButtonBase>(this.OnCloseTap);
+        }
+
+        private void OnCloseTap(PPButtonBase obj)
+        {
+            if (GameCore.current.tutorialData.stage == 9 || this.isLocked)
+                return;
+            this.ClosePopup();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace ObvaLin
+{
+    public class OneShotParticle : MonoBehaviour
+    {
+        public GameObject go;
+
+        ParticleSystem _ps;
+
+        void Start()
+        {
+            _ps = GetComponent<ParticleSystem>();
+        }
+
+        void Update()
+        {
+            if (_ps && !_ps.IsAlive())
+            {
+                var obj = go ? go : gameObject;
+                Destroy(obj);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ObvaLin
+{
+	/// <summary>
+	/// Component with no members.
+	/// </summary>
+	public class Screenshooter : MonoBehaviour
+	{
+	}
+}

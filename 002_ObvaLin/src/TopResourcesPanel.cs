@@ -1,0 +1,77 @@
+using UnityEngine;
+using System.Collections;
+using ObvaLin.Core;
+
+namespace ObvaLin
+{
+	/// <summary>
+	/// Shows the four resource counts and refreshes on every change event.
+	/// </summary>
+	public class TopResourcesPanel : MonoBehaviour
+	{
+        public PPTextMesh shellCount;
+        public PPTextMesh starCount;
+        public PPTextMesh turtleCount;
+        public PPTextMesh amberCount;
+
+        private void Start()
+        {
+            GlobalSingleton<GameCore>.current.RecourcesChanged.AddListener(OnResourcesChanged);
+            // Fills the labels at once, since the listener only fires on later changes.
+            OnResourcesChanged(GlobalSingleton<GameCore>.current);
+
+            // At tutorial stage 9, waits for substage 4 and then marks the counts the two hats
+            // cost.
+            if (GlobalSingleton<GameCore>.current.tutorialData.stage == 9)
+            {
+                StartCoroutine(WaitForResourcesRecieve());
+            }
+        }
+
+
+        public IEnumerator WaitForResourcesRecieve()
+        {
+            while (GlobalSingleton<GameCore>.current.tutorialData.subStage != 4)
+                yield return null;
+
+            var hat1 = GameData.Tables.GetHatByName("PanamaMan");
+            var hat2 = GameData.Tables.GetHatByName("PanamaWoman");
+
+            // A particle is added only to resources that either hat costs more than zero of.
+            if (Mathf.Max(hat1.shellsCost, hat2.shellsCost) > 0)
+            {
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                // Parented to the counter label and placed at the prefab's own local offset.
+                particle.transform.parent = shellCount.transform;
+                particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
+            }
+            if (Mathf.Max(hat1.starsCost, hat2.starsCost) > 0)
+            {
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                particle.transform.parent = starCount.transform;
+                particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
+            }
+            if (Mathf.Max(hat1.turtleCost, hat2.turtleCost) > 0)
+            {
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                particle.transform.parent = turtleCount.transform;
+                particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
+            }
+            if (Mathf.Max(hat1.amberCost, hat2.amberCost) > 0)
+            {
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                particle.transform.parent = amberCount.transform;
+                particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
+            }
+        }
+
+        public void OnResourcesChanged(ObvaLin.Core.GameCore core)
+        {
+            // Shows the display values, which the unhide calls update.
+            shellCount.text = core.displayShells.ToString();
+            starCount.text = core.displayStars.ToString();
+            turtleCount.text = core.displayTurtles.ToString();
+            amberCount.text = core.displayAmbers.ToString();
+        }
+	}
+}
