@@ -1,5 +1,6 @@
 using ObvaLin.Core;
 using UnityEngine;
+using RalteNex;
 
 namespace ObvaLin
 {
@@ -13,7 +14,7 @@ namespace ObvaLin
 		private void Awake()
 		{
 			ManIslandBase island = (ManIslandBase)GetComponentInChildren<ManIslandBase>();
-			ManBase anna = island.SpawnMan(new SingleManSpawnHelper("GirlCyan").Create, opacityController);
+			ManBase anna = island.SpawnMan(new SingleManSpawnHelper("GirlCyan").Create, opacityController, null);
 			PPButtonBase button = anna.GetComponent<PPButtonBase>();
 			if (button)
 				button.Tap = OnAnnaTap;

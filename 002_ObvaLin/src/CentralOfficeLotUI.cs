@@ -92,7 +92,7 @@ namespace ObvaLin
 			yield return new WaitForSeconds(1f);
 			while (gameObject && anna)
 			{
-				anna.SetBubblePosition(ManIslandStand.BubblePosition);
+				anna.SetBubblePosition(ManIslandStand.BubblePosition, true);
 				_bubble = anna.CreateBubble(island.GetBubbleConfig());
 				// Random.Range(3, 3) always returns 3.
 				yield return StartCoroutine(anna.ShowBubble(_bubble, UnityEngine.Random.Range(3, 3)));

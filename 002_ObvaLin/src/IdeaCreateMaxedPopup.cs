@@ -220,7 +220,7 @@ namespace ObvaLin
 			
 			_roulette.Collect (b);
 			
-			if (_roulette.rewardType == RewardType.Gold) {//Just close game, cause we gives coins
+			if (_roulette.rewardType == Roulette.ResourceType.Gold) {//Just close game, cause we gives coins
 				
 				FinishGame (b);
 

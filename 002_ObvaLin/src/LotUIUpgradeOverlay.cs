@@ -2,6 +2,7 @@ using System.Collections;
 using System;
 using UnityEngine;
 using ObvaLin.Core;
+using RalteNex;
 
 namespace ObvaLin
 {
@@ -14,7 +15,7 @@ namespace ObvaLin
         private NewVisitorPopup _popupNewVisitor = null;
         private Roulette _roulettePrototype = null;
         private Roulette _roulette = null;
-        private RouletteSpin _rouletteSpin = null;
+        private RouletteSpin _rouletteSpin = new RouletteSpin();
 
         public Roulette[] roulettePrototypesForLevels;
 

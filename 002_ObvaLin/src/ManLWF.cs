@@ -125,7 +125,7 @@ namespace ObvaLin
 			// Hat renderers are installed as constructors for every hat slot before any movie
 			// loads, so slot objects are built through the builder.
 			var hats = this._hats = new HatRendererBuilder(this.lwfObject, opacityController);
-			Func<ProgramObject, int, int, int, Renderer> createDelegate = hats.Create;
+			Func<ProgramObject, int, int, int, global::LWF.Renderer> createDelegate = hats.Create;
 
 			foreach (var slot in Tables.Hat.LwfSlots)
 				this.lwfObject.SetProgramObjectConstructor(slot, createDelegate);

@@ -69,6 +69,14 @@ namespace ObvaLin
 		public const Int32	TotalEventCount=4;
 		public const String	SceneNameVertical="mini_game_vertical";
 
+		public enum Event
+		{
+			onAttemptsChanged=AttemptsChangeEvent,
+			gameEndConditionMet=GameOverEvent,
+			onNextAttempt=GameRestartEvent,
+			onOpen=CellOpenEvent,
+		}
+
 		public static Int32 ZoneIndex=0;
 
 		public readonly List<String> exploredObjects=new List<String>(10);

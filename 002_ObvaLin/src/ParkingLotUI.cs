@@ -72,7 +72,7 @@ namespace ObvaLin
       var island = GetComponentInChildren<ManIslandBase>();
       // The cast expects the island found here to be a ManIslandAnna; any other ManIslandBase
       // child would throw.
-      var man = island.SpawnMan(new SingleManSpawnHelper("BoyWhite").Create, opacityController);
+      var man = island.SpawnMan(new SingleManSpawnHelper("BoyWhite").Create, opacityController, null);
       ((ManIslandAnna)island).AnnaMessages = new string[] { "Bubbles.Parking.1", "Bubbles.Parking.2", "Bubbles.Parking.3" };
       var button = man.GetComponent<PPButtonBase>();
       if (button)
@@ -407,7 +407,7 @@ namespace ObvaLin
       for (var i = 0; i < count; i++)
       {
         spawner.invitee = invitees[i];
-        var man = _inviteIslands[i].SpawnMan(spawner.Spawn, invitesContainer);
+        var man = _inviteIslands[i].SpawnMan(spawner.Spawn, invitesContainer, null);
         // New men start invisible and fade in once textures finish loading.
         man.opacity = 0;
         men.Add(man);

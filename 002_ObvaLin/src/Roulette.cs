@@ -19,7 +19,8 @@ namespace ObvaLin
             Seashell,
             Seastar,
             Turtle,
-            Amber
+            Amber,
+            Gold
         }
 
 	    public RoulettePanel panel;

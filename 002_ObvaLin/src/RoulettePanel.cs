@@ -21,6 +21,18 @@ namespace ObvaLin
 
         private AnimateionScaleWithPause _bounceAnimation;
 
+        /// <summary>
+        /// A spin from startAngle at rotateSpeed, held for rotateSecBeforeSlowdown plus a uniform
+        /// random part of randomizeSecBeforeSlowdown, then slowed by speedSlowDown; the result is
+        /// looked up in the back's sectors.
+        /// </summary>
+        public void MakeSpin(float startAngle, out RouletteSpin spin)
+        {
+            spin = new RouletteSpin(startAngle, rotateSpeed,
+                rotateSecBeforeSlowdown + Random.Range(0f, randomizeSecBeforeSlowdown),
+                speedSlowDown, rouletteBack.sectorsAngles, objectsResources);
+        }
+
         public void BreakBounce()
         {
             if (_bounceAnimation != null)

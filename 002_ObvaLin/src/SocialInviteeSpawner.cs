@@ -13,7 +13,7 @@ namespace ObvaLin
 
 		public ManBase Spawn(ManIslandBase island, PPOpacityController opacityController, LotUI lotUi)
 		{
-            ManLWF man = (ManLWF)ManBase.Create(ManLWF.prototype, island, opacityController);
+            ManLWF man = (ManLWF)ManBase.Create(ManLWF.prototype, island, opacityController, null);
             // The character type comes from the invitee, so the same invitee always gets the same
             // look.
             man.lwfName = invitee.GetManType();

@@ -232,7 +232,7 @@ namespace ObvaLin
 						var arrow = Instantiate (movingArrowUpPrototype) as AnimationUpDownMove;
 						arrow.transform.parent = man.transform;
 						arrow.transform.localPosition = new Vector3 (0, 100, -3);
-						StartCoroutine(arrow.StartAnimation ());
+						StartCoroutine(arrow.StartAnimation (0f));
 						_arrowsUpDown.Add (arrow);
 					}
 					break;
@@ -292,7 +292,7 @@ namespace ObvaLin
 						_finger.sprite.opacity = 0;
 						_finger.transform.parent = spotSwipe.transform;
 						_finger.transform.localPosition = Vector3.zero;
-						StartCoroutine (_finger.StartAnimation ());
+						StartCoroutine (_finger.StartAnimation (0f));
 					}
 					break;
 				case 1:
@@ -368,7 +368,7 @@ namespace ObvaLin
 						_arrow = Instantiate (movingArrowRightPrototype) as AnimationRightLeftMove;
 						_arrow.transform.parent = spotClean.transform;
 						_arrow.transform.localPosition = Vector3.zero;
-						StartCoroutine (_arrow.StartAnimation ());
+						StartCoroutine (_arrow.StartAnimation (0f));
 					}
 					GameCore.current.tutorialData.subStage = 1;
 					break;
@@ -398,7 +398,7 @@ namespace ObvaLin
 						_arrow = Instantiate (movingArrowRightPrototype) as AnimationRightLeftMove;
 						_arrow.transform.parent = spotBuild.transform;
 						_arrow.transform.localPosition = Vector3.zero;
-						StartCoroutine (_arrow.StartAnimation ());
+						StartCoroutine (_arrow.StartAnimation (0f));
 					}
 					break;
 				case 2:

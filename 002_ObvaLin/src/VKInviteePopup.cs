@@ -50,7 +50,7 @@ namespace ObvaLin
 
 			this.nameLabel.text = string.Format("{0}\n{1}", invitee.firstName, invitee.lastName);
 
-			ManBase manBase = ManBase.Create(invitee.GetManType(), null, this.opacityController);
+			ManBase manBase = ManBase.Create(invitee.GetManType(), null, this.opacityController, null);
 			manBase.transform.SetParent(this.photoContainer, false);
 			manBase.transform.localPosition = Vector3.zero;
 			manBase.Preload();

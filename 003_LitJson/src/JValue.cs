@@ -77,7 +77,7 @@ namespace LitJson
                     // Checking the reader's token is what tells the end of the array apart from a
                     // JSON null element, which is still added as null.
                     JValue item = ReadJson (reader);
-                    if (reader.Token == JsonToken.ArrayEnd)
+                    if (item == null && reader.Token == JsonToken.ArrayEnd)
                         break;
 
                     array.Add (item);
@@ -143,7 +143,7 @@ namespace LitJson
                     // the element already.
                     reader.Read ();
                     JValue item = ReadJsonValue (reader);
-                    if (reader.Token == JsonToken.ArrayEnd)
+                    if (item == null && reader.Token == JsonToken.ArrayEnd)
                         break;
 
                     array.Add (item);
@@ -227,8 +227,7 @@ namespace LitJson
             if (string.IsNullOrEmpty (s))
                 return null;
 
-            using (JsonReader reader = new JsonReader (s))
-                return ReadJson (reader);
+            return ReadJson (new JsonReader (s));
         }
 
         public string ToJson()

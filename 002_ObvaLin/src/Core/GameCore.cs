@@ -419,10 +419,10 @@ namespace ObvaLin.Core {
 			const int maxLevel = 4;
 
 			for(int i = 0; i < _lots.Count; ++i)
-				count += Mathf.Min(_lots[i].medal, maxLevel);
+				count += Mathf.Min((int)_lots[i].medal, maxLevel);
 
 			for(int i = 0; i < _lotsWaitingToBuild.Count; ++i)
-				count += Mathf.Min(_lotsWaitingToBuild[i].medal, maxLevel);
+				count += Mathf.Min((int)_lotsWaitingToBuild[i].medal, maxLevel);
 
 			return count;
 		}

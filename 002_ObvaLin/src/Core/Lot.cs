@@ -140,7 +140,10 @@ namespace ObvaLin.Core
             if( this.level > -1 ) this._cps = Tables.zones[this.zoneIndex].lots[this.lotIndex].levels[this.level].cpm / 60f;
             else this._cps = 0f;
 
+            // The saved timer already holds the worn hats' minutes, so ApplyHats must not add them again.
+            var loadedTime = this._time;
             this.ApplyHats();
+            this._time = loadedTime;
             // Loaded visitors were added straight to the list, bypassing AddManInfo, so their
             // listeners are attached here.
             this.SetHatListeners();

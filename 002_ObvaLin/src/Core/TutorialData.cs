@@ -33,6 +33,17 @@ public class TutorialData
         public bool cleaningPassed;
         public bool hatsPassed;
     }
+
+    /// <summary>
+    /// Stage values MainGame checks: Inactive is a new game before the intro, Done the stage 3
+    /// left after the intro stages, Finished no tutorial running (Tutorial.TUTORIAL_NONE).
+    /// </summary>
+    public enum Stage
+    {
+        Inactive = Tutorial.TUTORIAL_INTRO,
+        Done = 3,
+        Finished = Tutorial.TUTORIAL_NONE,
+    }
     
     public TutorialData()
     {

@@ -115,7 +115,7 @@ public class Zone
 
     public void ReadJson(JsonReader reader)
     {
-        JsonUtilities.ReadObject(reader, Json.Map, this);
+        JsonUtilities.ReadObject(reader, Json.Map, this, null);
     }
     
     public void WriteJson(JsonWriter writer)

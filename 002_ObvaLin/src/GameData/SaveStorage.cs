@@ -33,7 +33,7 @@ namespace ObvaLin.GameData {
         public virtual void Dispose()
         {
             if (Data != null) {
-                Data.Dispose();
+                Data.Close();
             }
             disposed = true;
         }

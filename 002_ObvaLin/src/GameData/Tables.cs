@@ -157,6 +157,7 @@ namespace ObvaLin.GameData {
                 Unisex,
                 Man,
                 Woman,
+                Both = Unisex,
             }
             
             /// <summary>

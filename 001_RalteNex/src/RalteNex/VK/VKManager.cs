@@ -205,8 +205,7 @@ namespace RalteNex.VK {
 					return;
 				JValue j;
 				try {
-					using (var reader = new JsonReader(r))
-						j = JValue.ReadJson(reader);
+					j = JValue.ReadJson(new JsonReader(r));
 				} catch {
 					result.ErrorCode = VKErrorCode.ResponseParseError;
 					result.Error = "Failed parsing response json";

@@ -1,0 +1,8 @@
+// NewVisitorPopup.cs imports these two namespaces; nothing is declared in them.
+namespace ObvaLin.UI
+{
+}
+
+namespace ObvaLin.Core.Models.ManTypes
+{
+}

@@ -1,0 +1,10 @@
+namespace ObvaLin
+{
+	/// <summary>
+	/// Tutorial stage numbers as compared with TutorialData.stage.
+	/// </summary>
+	public static class TutorialStage
+	{
+		public const int HatTutorial = Tutorial.TUTORIAL_HATS;
+	}
+}

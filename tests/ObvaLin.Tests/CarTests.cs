@@ -1,0 +1,37 @@
+using ObvaLin.GameData;
+using Xunit;
+
+namespace ObvaLin.Tests
+{
+    [Collection("Engine")]
+    public class CarTests
+    {
+        [Fact]
+        public void TheBestCarIsTheHighestWhoseIdeasAreReached()
+        {
+            var cars = Tables.cars;
+            Assert.Equal(cars[0].name, Tables.GetBestCar(0).name);
+            for (int i = 1; i < cars.Length; ++i)
+            {
+                Assert.Equal(cars[i - 1].name, Tables.GetBestCar(cars[i].ideasRequired - 1).name);
+                Assert.Equal(cars[i].name, Tables.GetBestCar(cars[i].ideasRequired).name);
+            }
+            Assert.Equal(cars[cars.Length - 1].name, Tables.GetBestCar(int.MaxValue).name);
+        }
+
+        [Fact]
+        public void ANewGamesCarIsUpgradedOneLevelAtATime()
+        {
+            var core = GameTestHost.Start();
+            core.IncrementLot(0, 0);
+            // The parking lot offers a new car only when the best car is above the current one.
+            Assert.True(Tables.GetBestCar(core.GetTotalItems()).level <= Tables.GetCarByLevel(core.carLevel).level);
+            int fired = 0;
+            core.CarUpgraded.AddListener(c => ++fired);
+            core.LevelUpCar();
+            Assert.Equal(1, fired);
+            Assert.Equal(2, core.carLevel);
+            Assert.Equal(2, Tables.GetCarByLevel(core.carLevel).level);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using ObvaLin.Core;
+using ObvaLin.GameData;
+using UnityEngine;
+using Xunit;
+
+namespace ObvaLin.Tests
+{
+    [Collection("Engine")]
+    public class HatTests
+    {
+        [Fact]
+        public void AWornHatRaisesIncomeAndAwakeTimeUntilTakenOff()
+        {
+            var core = GameTestHost.Start();
+            var lot = GameTestHost.BuiltLot(core, 0, 0);
+            var man = lot.mansInfo[0];
+            var level = Tables.zones[0].lots[0].levels[0];
+            var hat = Tables.GetHatByName("e_beretroyal");
+            core.AddHat("e_feather");
+            core.AddHat(hat.name);
+
+            // Equipping takes the hat from stock; a second hat sends the first one back.
+            man.EquipHat("e_feather");
+            man.EquipHat(hat.name);
+            Assert.Equal(new[] { "e_feather" }, core.hats);
+            Assert.Equal(2, core.GetTotalHats());
+            Assert.Equal(level.cpm + hat.bonusIncome, lot.cpm);
+            float awake = level.awakeSeconds + hat.bonusMins * 60f;
+            Assert.Equal(awake, lot.timeLeft);
+
+            EngineHost.RunFrame(awake);
+            Assert.Equal(LotState.Sleeping, lot.state);
+            Assert.Equal(Mathf.FloorToInt(awake * (level.cpm / 60f + hat.bonusIncome / 60f)), core.coins);
+
+            man.UnequipHat();
+            Assert.Null(man.hat);
+            Assert.Equal(new[] { "e_feather", hat.name }, core.hats);
+            Assert.Equal(level.cpm, lot.cpm);
+            lot.WakeUpAndResetTimer();
+            Assert.Equal(level.awakeSeconds, lot.timeLeft);
+        }
+
+        [Fact]
+        public void AWornHatsAwakeTimeIsCountedOnceAfterAReload()
+        {
+            var folder = GameTestHost.NewFolder();
+            var core = GameTestHost.Start(folder);
+            var lot = GameTestHost.BuiltLot(core, 0, 0);
+            core.AddHat("e_beretroyal");
+            lot.mansInfo[0].EquipHat("e_beretroyal");
+            float timeLeft = lot.timeLeft;
+            GameTestHost.SaveOnPause();
+
+            var loaded = GameTestHost.Start(folder).FindLot(0, 0);
+            Assert.Equal("e_beretroyal", loaded.mansInfo[0].hat);
+            Assert.InRange(loaded.timeLeft, timeLeft - 5f, timeLeft);
+        }
+    }
+}
