@@ -1,18 +1,15 @@
 // Stand-in for the maker's PP sprite/UI renderer (a renderer, not rebuilt): the buttons of its touch
-// framework. No touch input reaches them here; RaiseTap does what a tap released on the button does,
-// so code or a test can tap a button: Tap is called and fireAction reads true until the frame ends.
+// framework. No touch input reaches them here: they keep their Tap, which code or a test may call.
 using System;
 using UnityEngine;
 
 public class PPButtonBase : MonoBehaviour {
 	public Action<PPButtonBase> Tap;
 
-	bool _fireAction;
-
 	public bool IsEnabled { get; set; } = true;
 
 	public bool fireAction {
-		get { return _fireAction; }
+		get { return false; }
 	}
 
 	/// <summary>
@@ -23,23 +20,6 @@ public class PPButtonBase : MonoBehaviour {
 			var area = TouchLayerArea.FindLayer(this);
 			return area ? area.Layer : AutoSingletonBehaviour<PPTouchManager>.current.groundLayer;
 		}
-	}
-
-	/// <summary>
-	/// A disabled button (IsEnabled, enabled, an inactive object or a disabled layer) ignores the tap.
-	/// </summary>
-	public void RaiseTap() {
-		if (!IsEnabled || !enabled || !gameObject.activeInHierarchy || !TouchLayer.IsEnabled) {
-			return;
-		}
-		_fireAction = true;
-		if (Tap != null) {
-			Tap(this);
-		}
-	}
-
-	void LateUpdate() {
-		_fireAction = false;
 	}
 }
 

@@ -61,8 +61,8 @@ namespace ObvaLin.Tests
                 string url = "http://127.0.0.1:" + port + "/";
                 // The friend's own game has reported its ideas.
                 using (var client = new HttpClient())
-                    client.PostAsync(url + "reportIdeas", new FormUrlEncodedContent(new Dictionary<string, string> {
-                        { "userId", "2" }, { "accessToken", "t" }, { "ideas", "12" }, { "medals", "3" }, { "hats", "4" } })).Result.EnsureSuccessStatusCode();
+                    client.Send(new HttpRequestMessage(HttpMethod.Post, url + "reportIdeas") { Content = new FormUrlEncodedContent(new Dictionary<string, string> {
+                        { "userId", "2" }, { "accessToken", "t" }, { "ideas", "12" }, { "medals", "3" }, { "hats", "4" } }) }).EnsureSuccessStatusCode();
                 var userFile = Path.Combine(_folder, "vk.json");
                 File.WriteAllText(userFile, "{\"user\":{\"id\":1,\"first_name\":\"Anna\",\"last_name\":\"Lee\"}," +
                     "\"friends\":[{\"id\":2,\"first_name\":\"Ivan\",\"last_name\":\"Orlov\",\"first_name_gen\":\"Ivana\",\"last_name_gen\":\"Orlova\",\"app_user\":true}]}");
