@@ -66,5 +66,23 @@ namespace ObvaLin.Tests
             Assert.All(lots, l => Assert.Equal(LotState.Sleeping, l.state));
             Assert.Equal((int)(cpm * Tables.GeneralCleaningCpmFactor * clean / 60 + cpm * awake / 60), core.coins - before);
         }
+
+        [Fact]
+        public void CleaningTimeLeftAfterABuildFinishesStillPaysDouble()
+        {
+            var core = GameTestHost.Start();
+            core.IncrementLot(0, 2);
+            var lot = core.FindLot(0, 2);
+            core.BuildLot(lot);
+            ManInfo man;
+            lot.IncreaseLevel(out man);
+            var build = Tables.zones[0].lots[0].buildingTime;
+            var clean = Tables.generalCleanValues[0].time;
+            core.StartGeneralClean(clean);
+            // One step covers the build and the whole cleaning: the cleaning seconds after the build pay double.
+            EngineHost.RunFrame(clean + build);
+            int expected = (int)(Tables.zones[0].lots[2].levels[0].cpm / 60f * 2 * (clean - build));
+            Assert.InRange(core.coins, expected - 1, expected + 1);
+        }
     }
 }

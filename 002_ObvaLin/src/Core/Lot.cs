@@ -261,8 +261,8 @@ namespace ObvaLin.Core
                     }
                     else
                     {
+                        cleanTimeSec-= this._time;
                         time    -= this._time;
-                        cleanTimeSec-= time;
                         this._time = 0f;
                     }
                 }
