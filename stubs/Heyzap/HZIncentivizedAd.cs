@@ -1,6 +1,5 @@
-// Stand-in for the Heyzap ads SDK (a host library, not rebuilt): the rewarded video ad. Plain: a
-// fetch makes an ad available at once, and showing it plays nothing but reports to the display
-// listener as a video watched to the end.
+// Stand-in for the Heyzap ads SDK (a host library, not rebuilt): the rewarded video ad. Plain: no ad
+// network is reached, so a fetch finds no ad, none is ever available and a show fails.
 using System;
 
 namespace Heyzap
@@ -9,52 +8,35 @@ namespace Heyzap
     {
         const string Tag = "default";
 
-        static bool available;
         static Action<string, string> displayListener;
 
         /// <summary>
-        /// The listener is given the ad state ("available", "show", "hide",
-        /// "incentivized_result_complete", "failed") and the ad tag.
+        /// The listener is given the ad state and the ad tag; here the only state is "failed".
         /// </summary>
         public static void SetDisplayListener(Action<string, string> listener)
         {
             displayListener = listener;
         }
 
+        /// <summary>
+        /// No ad network is reached, so no ad is fetched.
+        /// </summary>
         public static void Fetch()
         {
-            if (available)
-                return;
-
-            available = true;
-            Report("available");
         }
 
         public static bool IsAvailable()
         {
-            return available;
+            return false;
         }
 
         /// <summary>
-        /// Uses up the fetched ad; without one, the show fails.
+        /// There is no fetched ad to show, so the show fails.
         /// </summary>
         public static void Show()
         {
-            if (!available) {
-                Report("failed");
-                return;
-            }
-
-            available = false;
-            Report("show");
-            Report("hide");
-            Report("incentivized_result_complete");
-        }
-
-        static void Report(string adState)
-        {
             if (displayListener != null)
-                displayListener(adState, Tag);
+                displayListener("failed", Tag);
         }
     }
 }

@@ -8,13 +8,11 @@ namespace Heyzap
     {
         public const int FLAG_NO_OPTIONS = 0;
 
-        static string publisherId { get; set; }
-        static int options { get; set; }
-
+        /// <summary>
+        /// There is no ad network to start.
+        /// </summary>
         public static void Start(string publisherId, int options)
         {
-            HeyzapAds.publisherId = publisherId;
-            HeyzapAds.options = options;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ public interface IPPOpacityControllable {
 }
 
 public interface IPPOpaque {
-	float opacity { get; set; }
 }
 
 public class PPOpacityController : MonoBehaviour, IPPOpacityControllable {

@@ -15,9 +15,9 @@ public enum PPTouchState {
 }
 
 public class PPTouchInfo : RalteNex.PooledObject<PPTouchInfo, Vector2> {
-	public PPTouchState State { get; internal set; }
-	public Vector2 Position { get; internal set; }
-	public Vector2 Origin { get; internal set; }
+	public PPTouchState State { get; }
+	public Vector2 Position { get; }
+	public Vector2 Origin { get; }
 	public bool IsExclusive { get; private set; }
 
 	/// <summary>

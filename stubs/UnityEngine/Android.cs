@@ -60,8 +60,6 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args, Static, null); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Result<ReturnType>(Invoke(methodName, args, Static, null)); }
 		public FieldType Get<FieldType>(string fieldName) { return Result<FieldType>(GetMember(fieldName, Instance, _instance)); }
-		public FieldType GetStatic<FieldType>(string fieldName) { return Result<FieldType>(GetMember(fieldName, Static, null)); }
-		public void Set<FieldType>(string fieldName, FieldType val) { SetMember(fieldName, val, Instance, _instance); }
 		public void SetStatic<FieldType>(string fieldName, FieldType val) { SetMember(fieldName, val, Static, null); }
 
 		public void Dispose() { }

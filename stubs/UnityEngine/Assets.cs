@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 
-		public TextAsset() : this(new byte[0]) { }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
 		public byte[] bytes { get { return _bytes; } }
@@ -44,16 +43,14 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
 			name = source.name;
 		}
 
-		internal Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 	}
 
@@ -115,8 +112,8 @@ namespace UnityEngine
 	{
 		bool _playing;
 
-		public bool playOnAwake { get; set; } = true;
-		public bool loop { get; set; } = true;
+		public bool playOnAwake { get; } = true;
+		public bool loop { get; } = true;
 		public bool isPlaying { get { return _playing; } }
 
 		public void Play() { _playing = loop; }
@@ -129,7 +126,7 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 5f;
-		public int cullingMask { get; set; } = -1;
+		public int cullingMask { get; } = -1;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public float aspect { get { return Screen.width * rect.width / (Screen.height * rect.height); } }
 

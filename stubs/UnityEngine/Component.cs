@@ -45,18 +45,7 @@ namespace UnityEngine
 	{
 		internal bool _enabled = true;
 
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if (_enabled == value)
-					return;
-				_enabled = value;
-				if (this is MonoBehaviour b && b._awoken && _gameObject.activeInHierarchy)
-					EngineHost.SendMessageTo(b, value ? "OnEnable" : "OnDisable", null);
-			}
-		}
+		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -64,7 +53,7 @@ namespace UnityEngine
 		internal bool _awoken;
 		internal bool _started;
 
-		// Awake once, then OnEnable when enabled; Start comes before the first Update (EngineHost.RunFrame).
+		// Awake once; Start comes before the first Update (EngineHost.RunFrame).
 		internal void Activate()
 		{
 			if (!_awoken)
@@ -72,8 +61,6 @@ namespace UnityEngine
 				_awoken = true;
 				EngineHost.SendMessageTo(this, "Awake", null);
 			}
-			if (_enabled && !_destroyed)
-				EngineHost.SendMessageTo(this, "OnEnable", null);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
@@ -110,8 +97,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c._routine == routine); }
 
 		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c._methodName == methodName); }
-
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
 	}
 
 	public class Transform : Component

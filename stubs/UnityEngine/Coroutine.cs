@@ -18,7 +18,6 @@ namespace UnityEngine
 	/// <summary>Already done: nothing is loaded in the background here.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
 	}
 
 	/// <summary>
@@ -53,7 +52,6 @@ namespace UnityEngine
 				case Coroutine c: return c._done;
 				case WaitForSeconds _: return EngineHost._time >= _resumeAt;
 				case WWW w: return w.isDone;
-				case AsyncOperation a: return a.isDone;
 				default: return true;
 			}
 		}

@@ -43,12 +43,11 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 
+	// The languages the game names (its strings table is English); Unity's numbers.
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown = 42,
+		English = 10,
+		Russian = 30,
 	}
 
 	public sealed class Application

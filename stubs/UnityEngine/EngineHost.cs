@@ -105,10 +105,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static void RunFrames(int count, float deltaTime = 1f / 30f)
+		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++)
-				RunFrame(deltaTime);
+				RunFrame();
 		}
 
 		/// <summary>Sends a message (e.g. OnApplicationPause(true), OnApplicationQuit) to every live object's scripts.</summary>
@@ -245,8 +245,7 @@ namespace UnityEngine
 			switch (obj)
 			{
 				case GameObject go:
-					bool active = go.activeInHierarchy;
-					EndTree(go, active);
+					EndTree(go);
 					go.transform._parent?._children.Remove(go.transform);
 					MarkTree(go);
 					break;
@@ -255,7 +254,7 @@ namespace UnityEngine
 					break;
 				case Component component:
 					if (component is MonoBehaviour b)
-						End(b, b._gameObject.activeInHierarchy);
+						End(b);
 					component._gameObject._components.Remove(component);
 					component._destroyed = true;
 					_behaviours.Remove(component as MonoBehaviour);
@@ -266,23 +265,20 @@ namespace UnityEngine
 			}
 		}
 
-		static void EndTree(GameObject go, bool active)
+		static void EndTree(GameObject go)
 		{
 			foreach (var component in go._components.ToArray())
 				if (component is MonoBehaviour b)
-					End(b, active);
+					End(b);
 			foreach (var child in go.transform._children.ToArray())
-				EndTree(child._gameObject, active && child._gameObject._activeSelf);
+				EndTree(child._gameObject);
 		}
 
-		static void End(MonoBehaviour b, bool active)
+		static void End(MonoBehaviour b)
 		{
 			StopCoroutines(b, null);
-			if (!b._awoken)
-				return;
-			if (active && b._enabled)
-				SendMessageTo(b, "OnDisable", null);
-			SendMessageTo(b, "OnDestroy", null);
+			if (b._awoken)
+				SendMessageTo(b, "OnDestroy", null);
 		}
 
 		static void MarkTree(GameObject go)
@@ -306,13 +302,11 @@ namespace UnityEngine
 			_assets.Add(new WeakReference<Object>(asset));
 		}
 
-		/// <summary>Components and objects of an active scene object, or assets alive, of that type.</summary>
+		/// <summary>Components of an active scene object, or assets alive, of that type.</summary>
 		internal static IEnumerable<Object> FindObjects(Type type)
 		{
 			if (typeof(Component).IsAssignableFrom(type))
 				return _objects.Where(g => !g._destroyed && g.activeInHierarchy).SelectMany(g => g._components).Where(type.IsInstanceOfType).ToList();
-			if (type == typeof(GameObject))
-				return _objects.Where(g => !g._destroyed && g.activeInHierarchy).ToList<Object>();
 			var found = new List<Object>();
 			foreach (var w in _assets)
 				if (w.TryGetTarget(out var o) && !o._destroyed && type.IsInstanceOfType(o))

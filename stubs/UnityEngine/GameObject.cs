@@ -48,7 +48,7 @@ namespace UnityEngine
 				ApplyActive(!was);
 		}
 
-		// Runs the messages of a subtree that became active (Awake, OnEnable) or inactive (OnDisable, coroutines end).
+		// A subtree that became active gets Awake; one that became inactive ends its coroutines.
 		internal void ApplyActive(bool active)
 		{
 			foreach (var component in _components.ToArray())
@@ -58,11 +58,7 @@ namespace UnityEngine
 				if (active)
 					b.Activate();
 				else
-				{
-					if (b._awoken && b._enabled)
-						EngineHost.SendMessageTo(b, "OnDisable", null);
 					EngineHost.StopCoroutines(b, null);
-				}
 			}
 			foreach (var child in transform._children.ToArray())
 				if (child._gameObject._activeSelf)
@@ -95,9 +91,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return _components.OfType<T>().FirstOrDefault(); }
 
-		public T GetComponentInChildren<T>() { return Descendants(false).SelectMany(g => g._components).OfType<T>().FirstOrDefault(); }
+		public T GetComponentInChildren<T>() { return Descendants().SelectMany(g => g._components).OfType<T>().FirstOrDefault(); }
 
-		public T[] GetComponentsInChildren<T>() { return Descendants(false).SelectMany(g => g._components).OfType<T>().ToArray(); }
+		public T[] GetComponentsInChildren<T>() { return Descendants().SelectMany(g => g._components).OfType<T>().ToArray(); }
 
 		public void GetComponentsInChildren<T>(List<T> results)
 		{
@@ -105,19 +101,19 @@ namespace UnityEngine
 			results.AddRange(GetComponentsInChildren<T>());
 		}
 
-		// This object and its children, depth first; inactive ones only when asked for.
-		internal IEnumerable<GameObject> Descendants(bool includeInactive)
+		// This object and its active children, depth first.
+		IEnumerable<GameObject> Descendants()
 		{
-			if (!includeInactive && !activeInHierarchy)
+			if (!activeInHierarchy)
 				yield break;
 			yield return this;
 			foreach (var child in transform._children.ToArray())
-				foreach (var g in child._gameObject.Descendants(includeInactive))
+				foreach (var g in child._gameObject.Descendants())
 					yield return g;
 		}
 
 		/// <summary>Calls the named method on every script of this object; a missing receiver is logged.</summary>
-		public void SendMessage(string methodName, object value = null)
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (var component in _components.ToArray())

@@ -50,8 +50,6 @@ namespace UnityEngine
 
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 
 	public struct Vector3
@@ -91,8 +89,6 @@ namespace UnityEngine
 		{
 			return new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
 		}
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
 	public struct Vector4
@@ -171,21 +167,14 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		// m<row><column>; a default matrix is all zeros, as in Unity.
-		internal float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-
+		// Nothing here sets a value, so every matrix is the default one: all zeros, as in Unity.
 		public float this[int row, int column]
 		{
 			get
 			{
-				switch (row + column * 4)
-				{
-					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
+				if (row < 0 || row > 3 || column < 0 || column > 3)
+					throw new IndexOutOfRangeException("Invalid matrix index!");
+				return 0f;
 			}
 		}
 
@@ -211,14 +200,10 @@ namespace UnityEngine
 		}
 	}
 
+	// Only alpha is set by the scripts.
 	public struct Color32
 	{
-		public byte r;
-		public byte g;
-		public byte b;
 		public byte a;
-
-		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	}
 
 	public struct Rect
@@ -234,8 +219,6 @@ namespace UnityEngine
 		public float xMin { get { return _x; } }
 		public float yMin { get { return _y; } }
 		public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
-
-		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height); }
 	}
 
 	public sealed class RectOffset

@@ -54,8 +54,6 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		#region Instantiate
 
 		public static Object Instantiate(Object original) { return Clone(original); }

@@ -10,7 +10,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData
 	{
-		public Vector2 position { get; set; }
+		public Vector2 position { get; }
 	}
 
 	public struct RaycastResult
@@ -49,7 +49,7 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		public string text { get; set; } = "";
-		public Graphic placeholder { get; set; }
+		public Graphic placeholder { get; }
 	}
 
 	public class GraphicRaycaster : UIBehaviour
@@ -79,6 +79,5 @@ namespace UnityEngine.Advertisements
 {
 	public class ShowOptions
 	{
-		public string gamerSid { get; set; }
 	}
 }

@@ -57,7 +57,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return _isDone; } }
 		public string error { get { return _error; } }
-		public byte[] bytes { get { return _bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
 
 		/// <summary>A blank texture: images are not decoded here.</summary>
