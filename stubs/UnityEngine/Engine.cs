@@ -64,8 +64,8 @@ namespace UnityEngine
 		public static int loadedLevel { get { return _loadedLevel; } }
 		public static string loadedLevelName { get { return Levels[_loadedLevel]; } }
 
-		// This is not a Unity player build: there is no genuine check, and nothing is vouched for.
-		public static bool genuineCheckAvailable { get { return false; } }
+		// The genuine check runs, and this build is not one Unity vouches for (the licence stand-in refuses too).
+		public static bool genuineCheckAvailable { get { return true; } }
 		public static bool genuine { get { return false; } }
 
 		/// <summary>Loads at the end of the current frame (at once outside a frame).</summary>
@@ -146,7 +146,7 @@ namespace UnityEngine
 	/// </summary>
 	public sealed class Resources
 	{
-		static readonly Dictionary<(string, Type), Object> _loaded = new Dictionary<(string, Type), Object>();
+		internal static readonly Dictionary<(string, Type), Object> _loaded = new Dictionary<(string, Type), Object>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 

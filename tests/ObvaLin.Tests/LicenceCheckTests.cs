@@ -13,6 +13,7 @@ namespace ObvaLin.Tests
         {
             EngineHost.Reset();
             EngineHost.DataFolder = Directory.CreateTempSubdirectory("obvalin-licence-").FullName;
+            Assert.False(GooglePlayLicensingManager.current.isLicensed);
             bool? licensed = null;
             GlobalSingletonBehaviour<GooglePlayLicensingManager>.current.CheckLicense(l => licensed = l);
             EngineHost.RunFrame();

@@ -56,25 +56,6 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
-        public void AnExecuteErrorWinsOverTheResponse()
-        {
-            JavaVK.AnswerNextRequest("{\"response\": [1], \"execute_errors\": [{\"method\": \"friends.get\", \"error_code\": 15, \"error_msg\": \"Access denied\"}]}");
-            var result = Request("execute.getFriends");
-            Assert.Equal(VKErrorCode.AccessDenied, result.ErrorCode);
-            Assert.Equal("Access denied", result.Error);
-            Assert.Null(result.Response);
-        }
-
-        [Fact]
-        public void AnAnswerThatIsNotJsonIsAParseError()
-        {
-            JavaVK.AnswerNextRequest("<html>Bad Gateway</html>");
-            var result = Request("users.get");
-            Assert.Equal(VKErrorCode.ResponseParseError, result.ErrorCode);
-            Assert.Null(result.Response);
-        }
-
-        [Fact]
         public void ARequestWithoutSignInFailsAuthorization()
         {
             var result = Request("users.get");

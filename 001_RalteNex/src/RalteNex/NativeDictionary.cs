@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 namespace RalteNex {
 	/// <summary>
-	/// A string map handed to native plugin calls. On this host the plugins are .NET classes, so the map is a
-	/// <see cref="Dictionary{TKey,TValue}"/>.
+	/// A string map handed to the Java plugins' calls, such as the parameters of a VK API request. The map is a
+	/// <see cref="Dictionary{TKey,TValue}"/> of strings, filled key by key.
 	/// </summary>
 	public static class NativeDictionary {
 		public static object Create(int capacity) {

@@ -20,7 +20,8 @@ namespace RalteNex {
 		}
 
 		/// <summary>
-		/// A Java null arrives as null on this host, so the object is returned as it is.
+		/// Unity hands a Java null from a plugin call back as a null AndroidJavaObject, so the object is returned
+		/// as it is.
 		/// </summary>
 		public static AndroidJavaObject OrNull(AndroidJavaObject obj) {
 			return obj;

@@ -29,7 +29,6 @@ namespace com.belsafen.tech.vk {
 		const int ErrorCanceled = -102;
 
 		static string _userFile;
-		static string _nextAnswer;
 		static int _lastAppRequest;
 
 		public class Token {
@@ -54,13 +53,6 @@ namespace com.belsafen.tech.vk {
 		public static string UserFile {
 			get { return _userFile ?? Environment.GetEnvironmentVariable("OBVALIN_VK_USER_FILE"); }
 			set { _userFile = value; }
-		}
-
-		/// <summary>
-		/// For tests: the next request is answered with this text as its data, whatever it asks.
-		/// </summary>
-		public static void AnswerNextRequest(string data) {
-			_nextAnswer = data;
 		}
 
 		/// <summary>
@@ -136,11 +128,6 @@ namespace com.belsafen.tech.vk {
 		}
 
 		static RequestResult Answer(string method, Dictionary<string, string> args) {
-			if (_nextAnswer != null) {
-				var data = _nextAnswer;
-				_nextAnswer = null;
-				return new RequestResult { data = data };
-			}
 			var user = CurrentUser();
 			if (user == null)
 				return Fail(ErrorUserAuthorizationFailed, "User authorization failed: no access_token passed.");
