@@ -26,8 +26,6 @@ namespace ObvaLin
             this.top.transform.localPosition = localPosition;
             this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
             Vector3 zero = Vector3.zero;
-            // Holds at most 6 slots; more than 6 suitable hats would overflow it.
-            this._slots = new Transform[6];
             List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>((IEnumerable<ObvaLin.GameData.Tables.Hat>)ObvaLin.GameData.Tables.hats);
             hatList.Sort((Comparison<ObvaLin.GameData.Tables.Hat>)((x, y) => x.level.CompareTo(y.level)));
             // Goes from the end so RemoveAt does not shift entries still to be checked.
@@ -37,6 +35,7 @@ namespace ObvaLin
                 if (type != ObvaLin.GameData.Tables.Hat.HatType.Both && (type != ObvaLin.GameData.Tables.Hat.HatType.Man || this.manInfo.gender != ManInfo.Gender.Boy) && (type != ObvaLin.GameData.Tables.Hat.HatType.Woman || this.manInfo.gender != ManInfo.Gender.Girl))
                     hatList.RemoveAt(index);
             }
+            this._slots = new Transform[hatList.Count];
             for (int index = 0; index < hatList.Count; ++index)
             {
                 HatPopupBlock hatPopupBlock = (HatPopupBlock)UnityEngine.Object.Instantiate((UnityEngine.Object)this.blockPrototype);

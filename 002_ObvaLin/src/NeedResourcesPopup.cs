@@ -122,9 +122,8 @@ namespace ObvaLin
 			if(	GameCore.current.SpendResources(_shellsToSpend, _starsToSpend, _turtlesToSpend, _ambersToSpend))
 			{
 				GameCore.current.AddHat(_hat);
-				// The coroutine runs on this popup, and Close follows right after, so it only
-				// continues if the popup object outlives Close.
-				StartCoroutine(hatBlock.EquipHat());
+				// The coroutine runs on the hat block, since Close destroys this popup right after.
+				hatBlock.StartCoroutine(hatBlock.EquipHat());
 				GameCore.current.Save();
 				StatisticsManager.current.LogHat(_hat, _price);
 			}

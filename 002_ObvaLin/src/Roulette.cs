@@ -337,12 +337,15 @@ namespace ObvaLin
                 case ResourceType.Amber:
                     flyTo = amberTopPanel;
                     break;
+                case ResourceType.Gold:
+                    GlobalSingleton<GameCore>.current.AddCoins(goldToGive);
+                    break;
                 default:
                     break;
             }
             
-            // Medals have no top bar target, so they are unhidden and the popup closes without
-            // animation.
+            // Medals and gold have no top bar target, so they are unhidden and the popup closes
+            // without animation.
             if (flyTo == null)
             {
                 UnhideResource(_spin.resultReward);

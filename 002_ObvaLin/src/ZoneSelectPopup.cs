@@ -140,7 +140,7 @@ namespace ObvaLin
 			Int32	nextIndex=zone.index+1;
 
 			// The ZoneSelectBlock check keeps an existing purchasable row from being rebuilt.
-			// Index 5 holds a medals block, so it is rebuilt when zone 4 opens.
+			// Index 5 takes the medals block, as in OnConfigureContent.
 			if(nextIndex>=6||_slots[nextIndex].GetComponent<ZoneSelectBlock>()!=null)
 				return;
 
@@ -150,11 +150,22 @@ namespace ObvaLin
 
 			Destroy(_slots[nextIndex].gameObject);
 
-			var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
+			Transform	newTransform;
 
-			b.Configure(this,zone);
+			if(nextIndex < 5)
+			{
+				var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
 
-			Transform	newTransform=b.transform;
+				b.Configure(this,zone);
+				newTransform=b.transform;
+			}
+			else
+			{
+				var	b=(ZoneSelectMedalsBlock)Instantiate(medalsBlockProtype);
+
+				b.Configure(this,zone);
+				newTransform=b.transform;
+			}
 
 			newTransform.parent=blockContainer;
 			newTransform.localPosition=p;

@@ -122,6 +122,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>Destroys every object at once (OnDestroy runs) and forgets coroutines, messages and the level.</summary>
+		/// <summary>
+		/// For tests: Resources.Load finds the object under the path, as a prefab the test builds (none is written
+		/// here). It ends with the other objects at Reset.
+		/// </summary>
+		public static void AddPrefab(string path, Component prefab)
+		{
+			Resources._loaded[(path, prefab.GetType())] = prefab;
+		}
+
 		public static void Reset()
 		{
 			foreach (var c in _coroutines)

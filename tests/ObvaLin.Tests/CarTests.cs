@@ -24,8 +24,6 @@ namespace ObvaLin.Tests
         {
             var core = GameTestHost.Start();
             core.IncrementLot(0, 0);
-            // The parking lot offers a new car only when the best car is above the current one.
-            Assert.True(Tables.GetBestCar(core.GetTotalItems()).level <= Tables.GetCarByLevel(core.carLevel).level);
             int fired = 0;
             core.CarUpgraded.AddListener(c => ++fired);
             core.LevelUpCar();

@@ -41,6 +41,21 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
+        public void TheHatsTutorialsGiftCoversAPanamaHat()
+        {
+            var core = GameTestHost.Start();
+            core.tutorialData.stage = Tutorial.TUTORIAL_HATS;
+            core.tutorialData.subStage = 3;
+            var hat = Tables.GetHatByName("PanamaWoman");
+            Assert.Equal("PanamaWoman", hat.name);
+            Assert.False(core.IsEnoughResources(hat.shellsCost, hat.starsCost, hat.turtleCost, hat.amberCost));
+
+            new GameObject("Tutorial").AddComponent<Tutorial>().NextStep();
+            Assert.Equal(4, core.tutorialData.subStage);
+            Assert.True(core.SpendResources(hat.shellsCost, hat.starsCost, hat.turtleCost, hat.amberCost));
+        }
+
+        [Fact]
         public void AWornHatsAwakeTimeIsCountedOnceAfterAReload()
         {
             var folder = GameTestHost.NewFolder();

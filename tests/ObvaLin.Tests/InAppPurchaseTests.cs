@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ObvaLin.GameData;
 using RalteNex.GooglePlay.Billing;
 using UnityEngine;
 using Xunit;
@@ -27,28 +28,21 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
-        public void AnUnpaidPurchaseGrantsNothing()
+        public void APaidPurchaseGrantsItsPearlsIsSavedAndConsumedAnUnpaidOneNothing()
         {
-            int completed = 0;
-            GooglePlayBillingManager.current.PurchaseCompleted = Applying(p => completed++);
-            GooglePlayBillingManager.current.Purchase("test.unpaid", null);
+            var folder = GameTestHost.NewFolder();
+            var core = GameTestHost.Start(folder);
+            var product = Tables.InAppPrefix + "pearls";
+            IapManager.current.Purchase(product);
             EngineHost.RunFrames(3);
-            Assert.Equal(0, completed);
-            Assert.False(JavaBilling.IsOwned("test.unpaid"));
-        }
+            Assert.Equal(0, core.pearls);
 
-        [Fact]
-        public void APaidPurchaseReachesTheHandlerAndIsConsumed()
-        {
-            GooglePlayBillingPurchase seen = null;
-            GooglePlayBillingManager.current.PurchaseCompleted = Applying(p => seen = p);
-            JavaBilling.MarkNextPurchasePaid("test.paid");
-            GooglePlayBillingManager.current.Purchase("test.paid", "payload");
-            Assert.True(JavaBilling.IsOwned("test.paid"));
-            EngineHost.RunFrame();
-            Assert.Equal("test.paid", seen.ProductId);
-            Assert.Equal("payload", seen.Payload);
-            Assert.False(JavaBilling.IsOwned("test.paid"));
+            JavaBilling.MarkNextPurchasePaid(product);
+            IapManager.current.Purchase(product);
+            EngineHost.RunFrames(3);
+            Assert.Equal(Tables.InApps[product].value, core.pearls);
+            Assert.False(JavaBilling.IsOwned(product));
+            Assert.Equal(Tables.InApps[product].value, GameTestHost.Start(folder).pearls);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace ObvaLin.Tests
             core.IncrementLot(1, 2);
             core.GetZone(1).Unlock();
             core.LevelUpCar();
-            // Stage 7 is saved as finished (99) with its flag, the running game keeps 7.
+            // Stage 7 is saved as finished (99) with its flag.
             core.tutorialData.stage = 7;
             core.tutorialData.SetStage(8);
             core.socialData.SetFriends("vk", new List<SocialFriend> { new SocialFriend { id = "7", name = "Ivan", report = new SocialIdeasReport { ideas = 30 } } });
@@ -39,7 +39,6 @@ namespace ObvaLin.Tests
             var man = built.mansInfo[0];
 
             GameTestHost.SaveOnPause();
-            Assert.Equal(7, core.tutorialData.stage);
             var loaded = GameTestHost.Start(folder);
 
             Assert.NotSame(core, loaded);

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using ObvaLin.Core;
+using ObvaLin.GameData;
 using RalteNex;
 using UnityEngine;
 using UnityPlayer;
@@ -49,7 +50,7 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
-        public void WithAVKUserFileTheFriendsAndTheirIdeaReportsReachSocialData()
+        public void WithAVKUserFileTheFriendsReportsReachSocialDataAndTheMainRewardPaysOnce()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -70,6 +71,7 @@ namespace ObvaLin.Tests
                 // A new process reads Debug.UIAllowed afresh; other tests have cached it already.
                 typeof(GameCore).GetField("_allowDebugUI", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 Player.SetApiUrl(url);
+                EngineHost.AddPrefab("Social/VKRewardPopup", GameTestHost.Build<VKRewardPopup>(false));
 
                 Player.Run(60, true);
                 var friends = new List<SocialFriend>();
@@ -77,6 +79,15 @@ namespace ObvaLin.Tests
                 var friend = Assert.Single(friends);
                 Assert.Equal("2", friend.id);
                 Assert.Equal(new[] { 12, 3, 4 }, new[] { friend.report.ideas, friend.report.medals, friend.report.hats });
+
+                // The sign-in's reward is paid when its popup closes, and a new sign-in offers none.
+                int pearls = GameCore.current.pearls;
+                var popup = Assert.Single(UnityEngine.Object.FindObjectsOfType<VKRewardPopup>());
+                popup.okButton.Tap(popup.okButton);
+                ((VKSocialProvider)SocialManager.current.provider).Connect();
+                EngineHost.RunFrames(30);
+                Assert.Equal(pearls + Tables.SocialLoginPearls, GameCore.current.pearls);
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<VKRewardPopup>());
             }
             finally
             {

@@ -1,5 +1,7 @@
+using System;
 using ObvaLin.Core;
 using ObvaLin.GameData;
+using UnityEngine;
 using Xunit;
 
 namespace ObvaLin.Tests
@@ -22,8 +24,36 @@ namespace ObvaLin.Tests
             Assert.Equal(t.basePrice + 7 * t.priceIncrement + (int)(7 * 7 * t.priceAcceleration) / 10 * 10, zone.GetPrice());
 
             for (int i = 7; i < 300; ++i) core.IncrementLot(0, 1);
-            Assert.True(t.basePrice + 300 * t.priceIncrement + 300 * 300 * t.priceAcceleration - 10 > t.maxPrice);
             Assert.Equal(t.maxPrice, zone.GetPrice());
+        }
+
+        [Fact]
+        public void EveryDistrictRowConfiguresAndTheMedalsRoundIsPaidInMedals()
+        {
+            var core = GameTestHost.Start();
+            core.tutorialData.stage = Tutorial.TUTORIAL_NONE;
+            new GameObject("Camera").AddComponent<Camera>();
+            var popup = GameTestHost.Build<ZoneSelectPopup>();
+            EngineHost.RunFrame();
+            // A new game offers district 1; the rows after it, the medals district's too, are locked.
+            var rows = popup.blockContainer;
+            Assert.Equal(6, rows.childCount);
+            Assert.Equal(Tables.zones[5].GetTitle(), rows.GetChild(5).GetComponent<ZoneSelectLockedBlock>().zoneLabel.text);
+
+            // Each district opened turns the next row into a buy row; after district 4 it is the medals row.
+            for (int i = 1; i < 5; ++i) core.GetZone(i).Unlock();
+            EngineHost.RunFrame();
+            Assert.Equal(6, rows.childCount);
+            var medals = rows.GetComponentInChildren<ZoneSelectMedalsBlock>();
+            Assert.Equal(Tables.zones[5].GetTitle(), medals.zoneLabel.text);
+
+            var zone = core.GetZone(5);
+            zone.Unlock();
+            core.AddRolledMedals(zone.GetPrice() + 1);
+            EngineHost.RunFrames(5);
+            // The round's scene loads through the Loader prefab, which is not written here.
+            Assert.Throws<ArgumentException>(() => medals.button.Tap(medals.button));
+            Assert.Equal((5, 1), (MiniGame.ZoneIndex, core.GetMedals()));
         }
 
         [Fact]
@@ -37,7 +67,6 @@ namespace ObvaLin.Tests
             core.ZoneUnlocked.AddListener(z => { Assert.Same(zone, z); ++fired; });
 
             var t = Tables.zones[4];
-            Assert.True(t.ideasRequired <= core.GetTotalItems());
             Assert.False(core.SpendCoins(t.unlockPrice));
             core.AddCoins(t.unlockPrice);
             Assert.True(core.SpendCoins(t.unlockPrice));

@@ -26,7 +26,10 @@ namespace ObvaLin.GameData {
         
         public const string InAppPrefix = "";
         
-        public static readonly Dictionary<string, InApp> InApps = new Dictionary<string, InApp>();
+        public static readonly Dictionary<string, InApp> InApps = new Dictionary<string, InApp>() {
+            { InAppPrefix + "pearls", new InApp() { type = InAppType.Pearls, value = 50 } },
+            { InAppPrefix + "coins", new InApp() { type = InAppType.Coins, value = 50000 } },
+        };
         
         public const int SocialLoginPearls = 10;
         public const int PearlsPerFriend = 3;
@@ -637,6 +640,19 @@ namespace ObvaLin.GameData {
                     "butterfly_e", "butterfly_n", "butterfly_ne", "butterfly_s", "butterfly_se", "butterfly_sleep"
                 }
             },
+            
+            new Hat() {
+                name = "PanamaMan", type = Hat.HatType.Man, bonusMins = 1, bonusIncome = 0.03f,
+                spriteBundleName = "hats_panama", spriteInfo = "panama",
+                level = 1, shellsCost = 10, starsCost = 5, turtleCost = 0, amberCost = 0,
+                spritesLwf = Hat.LwfSlots
+            },
+            new Hat() {
+                name = "PanamaWoman", type = Hat.HatType.Woman, bonusMins = 1, bonusIncome = 0.03f,
+                spriteBundleName = "hats_panama", spriteInfo = "panama",
+                level = 1, shellsCost = 10, starsCost = 5, turtleCost = 0, amberCost = 0,
+                spritesLwf = Hat.LwfSlots
+            },
         };
         
         public static readonly int shellPrice = 200;
@@ -704,32 +720,32 @@ namespace ObvaLin.GameData {
         /// </summary>
         private static readonly Zone[] _zones = {
             new Zone() { name = "Arthy", icon = "arthy", ideasRequired = 0, pearlsRequired = 0, unlockPrice = 0, basePrice = 128, priceIncrement = 8, priceAcceleration = 0.8f, maxPrice = 65536, lots = new Lot[] {
-                new Lot() { lotName = "ArthyCoinBasket", patternName = "coin", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
+                new Lot() { lotName = "ArthyCoinBasket", patternName = "art_basket", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 10 }, new Level() { cpm = 3.2f, awake = 17 }, new Level() { cpm = 3.4f, awake = 18 }, new Level() { cpm = 6.2f, awake = 40 }, new Level() { cpm = 12.4f, awake = 60 } },
                     buildingCost = 500, buildingTime = 2 * 60f,
                     specialPhrases = new[] { "The price for happiness is low" }
                 },
-                new Lot() { lotName = "ArthyCoinPiles", patternName = "coin", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
+                new Lot() { lotName = "ArthyCoinPiles", patternName = "art_piles", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 12 }, new Level() { cpm = 6.2f, awake = 30 }, new Level() { cpm = 13.4f, awake = 50 }, new Level() { cpm = 16.2f, awake = 60 }, new Level() { cpm = 32.4f, awake = 80 } },
                     buildingCost = 1000, buildingTime = 2 * 60f,
                     specialPhrases = new[] { "Team work is important!" }
                 },
-                new Lot() { lotName = "ArthyCoinCenter", patternName = "coin", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
+                new Lot() { lotName = "ArthyCoinCenter", patternName = "art_center", pattern = new byte[,] { { 0, 1, 0 }, { 1, 1, 1 }, { 0, 1, 0 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 25 }, new Level() { cpm = 6.2f, awake = 55 }, new Level() { cpm = 12.4f, awake = 65 }, new Level() { cpm = 31.2f, awake = 120 }, new Level() { cpm = 162.4f, awake = 240 } },
                     buildingCost = 10000, buildingTime = 3 * 60f,
                     specialPhrases = new[] { "Working tirelessly, since 2013!" }
                 },
-                new Lot() { lotName = "ArthyCoin", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ArthyCoin", patternName = "art_coin", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 10 }, new Level() { cpm = 6.5f, awake = 17 }, new Level() { cpm = 9.5f, awake = 26 }, new Level() { cpm = 32, awake = 56 }, new Level() { cpm = 64, awake = 86 } },
                     buildingCost = 2500, buildingTime = 10 * 60f,
                     specialPhrases = new[] { "This flower is my favorite piece!" }
                 },
-                new Lot() { lotName = "ArthyLoot", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ArthyLoot", patternName = "art_loot", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 12 }, new Level() { cpm = 6.2f, awake = 25 }, new Level() { cpm = 8.4f, awake = 35 }, new Level() { cpm = 26.2f, awake = 60 }, new Level() { cpm = 532.4f, awake = 120 } },
                     buildingCost = 13000, buildingTime = 15 * 60f,
                     specialPhrases = new[] { "Lets make this EPIC!" }
                 },
-                new Lot() { lotName = "ArthyCharm", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ArthyCharm", patternName = "art_charm", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 3, awake = 1 }, new Level() { cpm = 3.1f, awake = 15 }, new Level() { cpm = 6.2f, awake = 30 }, new Level() { cpm = 5.6f, awake = 42 }, new Level() { cpm = 1.2f, awake = 80 }, new Level() { cpm = 15.4f, awake = 120 } },
                     buildingCost = 27000, buildingTime = 30 * 60f,
                     specialPhrases = new[] { "Shine your ideas, shine them bright" }
@@ -768,32 +784,32 @@ namespace ObvaLin.GameData {
                 }} },
             
             new Zone() { name = "Zigot", icon = "zigot", ideasRequired = 0, pearlsRequired = 0, unlockPrice = 0, basePrice = 4096, priceIncrement = 48, priceAcceleration = 1.2f, maxPrice = 131072, lots = new Lot[] {
-                new Lot() { lotName = "ZigotCoinWine", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinWine", patternName = "wine", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 70, awake = 1 }, new Level() { cpm = 90, awake = 60 }, new Level() { cpm = 110, awake = 120 }, new Level() { cpm = 130, awake = 480 }, new Level() { cpm = 150, awake = 960 }, new Level() { cpm = 170, awake = 1440 } },
                     buildingCost = 25000, buildingTime = 3 * 60f,
                     specialPhrases = new[] { "We grow grapes here!" }
                 },
-                new Lot() { lotName = "ZigotCoinPotion", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinPotion", patternName = "potion", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 75, awake = 1 }, new Level() { cpm = 95, awake = 90 }, new Level() { cpm = 115, awake = 240 }, new Level() { cpm = 135, awake = 540 }, new Level() { cpm = 155, awake = 1080 }, new Level() { cpm = 175, awake = 1800 } },
                     buildingCost = 50000, buildingTime = 4 * 60f,
                     specialPhrases = new[] { "Drink for culture, not for fun!" }
                 },
-                new Lot() { lotName = "ZigotCoinPerfume", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinPerfume", patternName = "perfume", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 80, awake = 1 }, new Level() { cpm = 100, awake = 120 }, new Level() { cpm = 120, awake = 360 }, new Level() { cpm = 140, awake = 840 }, new Level() { cpm = 160, awake = 1440 }, new Level() { cpm = 180, awake = 2160 } },
                     buildingCost = 100000, buildingTime = 5 * 60f,
                     specialPhrases = new[] { "Smells like money" }
                 },
-                new Lot() { lotName = "ZigotCoinGolf", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinGolf", patternName = "golf", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 90, awake = 1 }, new Level() { cpm = 110, awake = 180 }, new Level() { cpm = 130, awake = 540 }, new Level() { cpm = 150, awake = 1260 }, new Level() { cpm = 170, awake = 2160 }, new Level() { cpm = 190, awake = 3600 } },
                     buildingCost = 250000, buildingTime = 10 * 60f,
                     specialPhrases = new[] { "The greener course" }
                 },
-                new Lot() { lotName = "ZigotCoinLandscape", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinLandscape", patternName = "landscape", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 95, awake = 1 }, new Level() { cpm = 115, awake = 240 }, new Level() { cpm = 135, awake = 720 }, new Level() { cpm = 155, awake = 1680 }, new Level() { cpm = 175, awake = 2880 }, new Level() { cpm = 195, awake = 4320 } },
                     buildingCost = 500000, buildingTime = 15 * 60f,
                     specialPhrases = new[] { "The most prettiest one!" }
                 },
-                new Lot() { lotName = "ZigotCoinColosseo", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "ZigotCoinColosseo", patternName = "colosseo", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 100, awake = 1 }, new Level() { cpm = 120, awake = 300 }, new Level() { cpm = 140, awake = 900 }, new Level() { cpm = 160, awake = 2100 }, new Level() { cpm = 180, awake = 3600 }, new Level() { cpm = 200, awake = 5400 } },
                     buildingCost = 1000000, buildingTime = 20 * 60f,
                     specialPhrases = new[] { "There´s no business like home business" }
@@ -832,35 +848,47 @@ namespace ObvaLin.GameData {
                 }} },
             
             new Zone() { name = "Awayn", icon = "awayn", ideasRequired = 0, pearlsRequired = 0, unlockPrice = 2000, basePrice = 32768, priceIncrement = 512, priceAcceleration = 2.6f, maxPrice = 131072, lots = new Lot[] {
-                new Lot() { lotName = "AwaynCoinTv", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinTv", patternName = "tv", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 960, awake = 10 }, new Level() { cpm = 1280, awake = 30 }, new Level() { cpm = 1600, awake = 120 }, new Level() { cpm = 1920, awake = 300 }, new Level() { cpm = 2240, awake = 540 }, new Level() { cpm = 2560, awake = 840 } },
                     buildingCost = 3000000, buildingTime = 1 * 60f,
                     specialPhrases = new[] { "Seeing is believing" }
                 },
-                new Lot() { lotName = "AwaynCoinRadio", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinRadio", patternName = "radio", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 990, awake = 1 }, new Level() { cpm = 1290, awake = 30 }, new Level() { cpm = 1590, awake = 60 }, new Level() { cpm = 1890, awake = 180 }, new Level() { cpm = 2290, awake = 360 }, new Level() { cpm = 2590, awake = 720 } },
                     buildingCost = 5000000, buildingTime = 2 * 60f,
                     specialPhrases = new[] { "This voice brings you breaking news" }
                 },
-                new Lot() { lotName = "AwaynCoinAirbalon", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinAirbalon", patternName = "airbalon", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 1100, awake = 1 }, new Level() { cpm = 1450, awake = 30 }, new Level() { cpm = 1820, awake = 120 }, new Level() { cpm = 2300, awake = 360 }, new Level() { cpm = 2700, awake = 720 }, new Level() { cpm = 3100, awake = 1200 } },
                     buildingCost = 20000000, buildingTime = 3 * 60f,
                     specialPhrases = new[] { "Let´s hope I land" }
                 },
-                new Lot() { lotName = "AwaynCoinMagazine", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinMagazine", patternName = "magazine", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 1200, awake = 10 }, new Level() { cpm = 1800, awake = 120 }, new Level() { cpm = 2100, awake = 360 }, new Level() { cpm = 2500, awake = 900 }, new Level() { cpm = 2900, awake = 1440 }, new Level() { cpm = 3200, awake = 2160 } },
                     buildingCost = 35000000, buildingTime = 10 * 60f,
                     specialPhrases = new[] { "Volume is all that counts" }
                 },
-                new Lot() { lotName = "AwaynCoinFilm", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinFilm", patternName = "film", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 1325, awake = 1 }, new Level() { cpm = 1850, awake = 30 }, new Level() { cpm = 2100, awake = 120 }, new Level() { cpm = 2460, awake = 300 }, new Level() { cpm = 2900, awake = 540 }, new Level() { cpm = 3600, awake = 840 } },
                     buildingCost = 50000000, buildingTime = 15 * 60f,
                     specialPhrases = new[] { "Action!" }
                 },
-                new Lot() { lotName = "AwaynCoinSpace", patternName = "coin", pattern = new byte[,] { { 1 } },
+                new Lot() { lotName = "AwaynCoinSpace", patternName = "space", pattern = new byte[,] { { 1 } },
                     levels = new Level[] { new Level() { cpm = 1500, awake = 1 }, new Level() { cpm = 2000, awake = 120 }, new Level() { cpm = 2460, awake = 360 }, new Level() { cpm = 2800, awake = 900 }, new Level() { cpm = 3300, awake = 1440 }, new Level() { cpm = 3620, awake = 2160 } },
                     buildingCost = 75000000, buildingTime = 20 * 60f,
                     specialPhrases = new[] { "Who needs the stars, we got the money" }
+                }} },
+            
+            new Zone() { name = "Laurel", icon = "laurel", ideasRequired = 100, pearlsRequired = 50, unlockPrice = 5000, basePrice = 1, priceIncrement = 1, priceAcceleration = 0f, maxPrice = 10, lots = new Lot[] {
+                new Lot() { lotName = "LaurelCup", patternName = "cup", pattern = new byte[,] { { 1 } },
+                    levels = new Level[] { new Level() { cpm = 1700, awake = 1 }, new Level() { cpm = 2200, awake = 120 }, new Level() { cpm = 2700, awake = 360 }, new Level() { cpm = 3200, awake = 900 }, new Level() { cpm = 3700, awake = 1440 }, new Level() { cpm = 4200, awake = 2160 } },
+                    buildingCost = 100000000, buildingTime = 25 * 60f,
+                    specialPhrases = new[] { "Winners never quit!" }
+                },
+                new Lot() { lotName = "LaurelStatue", patternName = "statue", pattern = new byte[,] { { 1 } },
+                    levels = new Level[] { new Level() { cpm = 1900, awake = 1 }, new Level() { cpm = 2400, awake = 120 }, new Level() { cpm = 2900, awake = 360 }, new Level() { cpm = 3400, awake = 900 }, new Level() { cpm = 3900, awake = 1440 }, new Level() { cpm = 4400, awake = 2160 } },
+                    buildingCost = 150000000, buildingTime = 30 * 60f,
+                    specialPhrases = new[] { "Hold still, I am a monument!" }
                 }} }
         };
         
@@ -913,8 +941,8 @@ namespace ObvaLin.GameData {
         }
         
         /// <summary>
-        /// Returns the first lot with that pattern name. Many lots share "coin", so "coin" always
-        /// resolves to zone 0, lot 0.
+        /// Returns the lot with that pattern name. Pattern names are unique and none is "coin", the
+        /// type of the mini game's coin cells.
         /// </summary>
         public static bool GetPatternIndex(string name, out int zone, out int pattern)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Java class com.belsafen.tech.googleplay.BillingManager of the maker's Android plugins
-// (Google Play in-app billing; not rebuilt). No store is reachable from here: it lists no products and a
-// purchase is not paid, so it ends without completing. Only a test's own MarkNextPurchasePaid call lets the
+// (Google Play in-app billing; not rebuilt). No store is reachable from here: it lists each product asked
+// for with its id as title and no price, and a purchase is not paid, so it ends without completing. Only a test's own MarkNextPurchasePaid call lets the
 // next purchase of a product be paid. Paid purchases stay owned until consumed and are reported again by
 // recoverPurchases. It answers Unity by UnitySendMessage to "PPGoogleBillingManager" with a notification id
 // whose result getResult hands out.
@@ -26,6 +26,14 @@ namespace com.belsafen.tech.googleplay {
 			public string data;
 			public string signature;
 			public JSONObject detail;
+		}
+
+		public class Product {
+			public string productId;
+			public string title;
+			public string priceText = string.Empty;
+			public double priceValue;
+			public string priceCurrency = string.Empty;
 		}
 
 		public class RecoverResult {
@@ -65,10 +73,10 @@ namespace com.belsafen.tech.googleplay {
 		}
 
 		/// <summary>
-		/// The store lists none of the products, so the answer is an empty list.
+		/// No store holds the prices, so each product is listed without one.
 		/// </summary>
 		public string requestProducts(string[] productIds) {
-			return Answer("_PPGoogleBilling_Callback_RequestProducts", new object[0]);
+			return Answer("_PPGoogleBilling_Callback_RequestProducts", Array.ConvertAll(productIds, id => new Product { productId = id, title = id }));
 		}
 
 		public void purchaseProduct(string productId, string payload) {
