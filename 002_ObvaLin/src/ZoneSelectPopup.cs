@@ -57,29 +57,7 @@ namespace ObvaLin
 					if(!zone.isUnlocked)
 						firstLocked=false;
 
-					// Index 5, the last row, uses the medals block instead of the regular zone
-					// block.
-					if(i < 5)
-					{
-						var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
-						
-						if(i==0)
-						{
-							// This scale is overwritten by the Vector3.one assignment below, so it
-							// has no lasting effect.
-							b.transform.localScale=new Vector3(10,10,10);
-						}
-
-						b.Configure(this,zone);
-						lastTransform=b.transform;
-					}
-					else
-					{
-						var	b=(ZoneSelectMedalsBlock)Instantiate(medalsBlockProtype);
-						
-						b.Configure(this,zone);
-						lastTransform=b.transform;
-					}
+					lastTransform=CreateBlock(i,zone);
 				}
 				else
 				{
@@ -105,6 +83,40 @@ namespace ObvaLin
 			// Removed again in OnDestroy; both must stay paired or a destroyed popup keeps
 			// receiving unlock events.
 			gameCore.ZoneUnlocked.AddListener(OnZoneUnlocked);
+		}
+		
+		/// <summary>
+		/// A purchasable row for the zone at index i, configured but not yet placed.
+		/// </summary>
+		Transform	CreateBlock(Int32 i,Zone zone)
+		{
+			Transform	lastTransform;
+
+			// Index 5, the last row, uses the medals block instead of the regular zone
+			// block.
+			if(i < 5)
+			{
+				var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
+				
+				if(i==0)
+				{
+					// This scale is overwritten by the callers' Vector3.one assignment, so it
+					// has no lasting effect.
+					b.transform.localScale=new Vector3(10,10,10);
+				}
+
+				b.Configure(this,zone);
+				lastTransform=b.transform;
+			}
+			else
+			{
+				var	b=(ZoneSelectMedalsBlock)Instantiate(medalsBlockProtype);
+				
+				b.Configure(this,zone);
+				lastTransform=b.transform;
+			}
+
+			return lastTransform;
 		}
 		
 		public IEnumerator WaitForTutorialStage()
@@ -150,22 +162,7 @@ namespace ObvaLin
 
 			Destroy(_slots[nextIndex].gameObject);
 
-			Transform	newTransform;
-
-			if(nextIndex < 5)
-			{
-				var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
-
-				b.Configure(this,zone);
-				newTransform=b.transform;
-			}
-			else
-			{
-				var	b=(ZoneSelectMedalsBlock)Instantiate(medalsBlockProtype);
-
-				b.Configure(this,zone);
-				newTransform=b.transform;
-			}
+			Transform	newTransform=CreateBlock(nextIndex,zone);
 
 			newTransform.parent=blockContainer;
 			newTransform.localPosition=p;

@@ -80,8 +80,8 @@ namespace ObvaLin.Tests
                     {
                         var holder = new GameObject(field.Name, typeof(PPOpacityController));
                         part = field.FieldType == typeof(Transform) ? holder.AddComponent<TouchLayerArea>().transform
-                            : holder.GetComponent<PPOpacityController>() as Component;
-                        if (!field.FieldType.IsInstanceOfType(part)) part = Add(holder, field.FieldType);
+                            : field.FieldType == typeof(PPOpacityController) ? holder.GetComponent<PPOpacityController>()
+                            : Add(holder, field.FieldType);
                     }
                     if (!field.Name.Contains("Prot")) part.transform.parent = go.transform;
                     field.SetValue(component, part);
