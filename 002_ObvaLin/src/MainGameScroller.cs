@@ -504,6 +504,8 @@ public class MainGameScroller : MonoBehaviour {
 			// Snaps exactly to the target, since the eased tween may stop short after its last
 			// frame.
 			lotsPos.x = _lotPosition = end;
+			_minOffset = _lotIndex + 1 < _realLots.end ? -LotAreaUI.LotWidth : 0.0f;
+			_maxOffset = _lotIndex - 1 >= _realLots.start ? LotAreaUI.LotWidth : 0.0f;
 			lotsTransform.position = lotsPos;
 			CurrentLotIndexChanged.Fire(this);
 
