@@ -158,9 +158,12 @@ namespace ObvaLin
 			}
 			_coroutine = null;
 
-			// The bubble loop restarts for the new office's helper once it is fully visible.
-			_bubbleCoroutine = ShowAnnaBubble();
-			StartCoroutine(_bubbleCoroutine);
+			// The bubble loop restarts for the new office's helper once it is fully visible, in
+			// place of the old office's loop and only while the office is on screen.
+			if (_bubbleCoroutine != null)
+				StopCoroutine(_bubbleCoroutine);
+			_bubbleCoroutine = null;
+			OnCurrentLotIndexChanged(MainGame.current.scroller);
 		}
 
 		IEnumerator HideCoroutine(CentralOfficeLotSubUI ui)
