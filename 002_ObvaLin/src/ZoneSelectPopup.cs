@@ -121,8 +121,8 @@ namespace ObvaLin
 		
 		public IEnumerator WaitForTutorialStage()
 		{
-			while(GlobalSingleton<GameCore>.current.tutorialData.stage<1
-			      ||GlobalSingleton<GameCore>.current.tutorialData.subStage<7)
+			while(GlobalSingleton<GameCore>.current.tutorialData.stage<=2
+			      &&GlobalSingleton<GameCore>.current.tutorialData.subStage<=6)
 			{
 				yield return null;
 			}

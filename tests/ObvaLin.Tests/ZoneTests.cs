@@ -57,6 +57,26 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
+        public void TheCloseButtonAppearsOnceTheTutorialIsPastTheDistrictsStep()
+        {
+            var core = GameTestHost.Start();
+            core.tutorialData.stage = Tutorial.TUTORIAL_SWIPE_AND_BUILD;
+            core.tutorialData.subStage = 5;
+            new GameObject("Camera").AddComponent<Camera>();
+            var popup = GameTestHost.Build<ZoneSelectPopup>(false);
+            popup.closeButton.gameObject.SetActive(false);
+            popup.gameObject.SetActive(true);
+            EngineHost.RunFrames(2);
+            Assert.False(popup.closeButton.gameObject.activeSelf);
+
+            // The tutorial ends with its sub-stage back at 0.
+            core.tutorialData.stage = Tutorial.TUTORIAL_NONE;
+            core.tutorialData.subStage = 0;
+            EngineHost.RunFrames(2);
+            Assert.True(popup.closeButton.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ADistrictIsUnlockedForItsPriceOnce()
         {
             var core = GameTestHost.Start();
