@@ -42,12 +42,12 @@ namespace ObvaLin
 			// Available height in unscaled units. Example: a total of 1500 with a bottom of 200
 			// gives ceil(1300/1.3) = 1000.
 			float h = Mathf.Ceil((totalHeight - bottomHeight) / AdditionalScale);
-			// Taller than the full texture: shows the texture below TopSpace and scales up to
-			// fill. Example: with h 1200, _scale = 1200/1048 before the extra 1.3.
+			// Taller than the full texture: shows the whole texture and scales up to fill.
+			// Example: with h 1200, _scale = 1200/1048 before the extra 1.3.
 			if(h > FullHeight)
 			{
 				_vPos = 0;
-				_vSize = FilledHeight / FullHeight;
+				_vSize = 1;
 				_ySize = FullHeight;
 				_yAreaPos = -0.5f * _ySize + BottomPadding;
 				_scale = h / FullHeight;
