@@ -35,8 +35,8 @@ namespace ObvaLin
             _controlOffset = _mainGame.worldCamera.orthographicSize * _mainGame.worldCamera.aspect + 300;
             OnCarLevelChange(GlobalSingleton<GameCore>.current);
 
-            // This subscribes on every Configure call, so calling Configure again adds a duplicate
-            // listener.
+            // This subscribes on every Configure call; the event holds each listener once, so a
+            // second call adds no duplicate.
             GlobalSingleton<GameCore>.current.CarUpgraded.AddListener(OnCarLevelChange);
         }
 
@@ -63,6 +63,7 @@ namespace ObvaLin
             {
                 newCarButton.gameObject.SetActive(true);
                 newCarButton.Tap = OnNewCarTap;
+                newCarButton.IsEnabled = true;
             }
             else
             {

@@ -1,4 +1,5 @@
 using ObvaLin.GameData;
+using UnityEngine;
 using Xunit;
 
 namespace ObvaLin.Tests
@@ -30,6 +31,26 @@ namespace ObvaLin.Tests
             Assert.Equal(1, fired);
             Assert.Equal(2, core.carLevel);
             Assert.Equal(2, Tables.GetCarByLevel(core.carLevel).level);
+        }
+
+        [Fact]
+        public void TheNewCarButtonServesEachUpgradeTheIdeasReach()
+        {
+            var core = GameTestHost.Start();
+            new GameObject("MainGame").AddComponent<MainGame>().worldCamera = new GameObject("Camera").AddComponent<Camera>();
+            // Built by hand: the parking screen and its control name each other.
+            var control = new GameObject("Control").AddComponent<ParkingLotControl>();
+            control.countText = control.gameObject.AddComponent<PPTextMesh>();
+            control.levelText = new GameObject("Level").AddComponent<PPTextMesh>();
+            control.newCarButton = new GameObject("NewCar").AddComponent<PPSpriteButton>();
+            control.horizontalLayoutIdeas = control.gameObject.AddComponent<PPHorizontalLayout>();
+            control.Configure(core.carLevel, int.MaxValue);
+
+            var button = control.newCarButton;
+            button.Tap(button);
+            Assert.Equal(2, core.carLevel);
+            Assert.True(button.gameObject.activeSelf);
+            Assert.True(button.IsEnabled);
         }
     }
 }
