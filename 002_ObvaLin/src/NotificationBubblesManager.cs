@@ -75,12 +75,11 @@ namespace ObvaLin {
 				{
 					_generalCleanBubble = Instantiate(generalCleanBubblePrototype) as PPSpriteButton;
 					_generalCleanBubble.Tap = GeneralCleanTap;
+					// One countdown per bubble; it ends once the bubble's text is destroyed.
+					StartCoroutine(CountdownCoroutine(_generalCleanBubble.GetComponentInChildren<PPTextMesh>()));
 				}
 				_generalCleanBubble.transform.parent = generalCleanSpot;
 				_generalCleanBubble.transform.localPosition = Vector3.zero;
-                // Each positive notification starts another countdown coroutine on the same text,
-                // and none of them is ever stopped.
-                StartCoroutine(CountdownCoroutine(_generalCleanBubble.GetComponentInChildren<PPTextMesh>()));
 			}
 			else 
 			{
@@ -96,7 +95,7 @@ namespace ObvaLin {
             // int.MinValue can never equal a floored time, so the first frame always writes the
             // text.
             int seconds = int.MinValue;
-            while (true)
+            while (timeText)
             {
                 var newSeconds = Mathf.FloorToInt(GlobalSingleton<Core.GameCore>.current.generalCleaningTime);
                 // The text is only rebuilt when the whole-second value changes, not on every

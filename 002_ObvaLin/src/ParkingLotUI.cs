@@ -277,7 +277,7 @@ namespace ObvaLin
       }
       else
       {
-        _fadeTransform.position = new Vector3(0, SingletonBehaviour<MainGame>.current.tutorial.faderZ);
+        _fadeTransform.position = new Vector3(0, 0, SingletonBehaviour<MainGame>.current.tutorial.faderZ);
       }
       _fade.gameObject.layer = t.gameObject.layer;
       _fade.UpdateCamera();
