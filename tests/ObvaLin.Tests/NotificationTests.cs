@@ -38,6 +38,17 @@ namespace ObvaLin.Tests
         }
 
         [Fact]
+        public void CancellingAllAlsoCancelsATypeRegisteredAfterAnEarlierCancel()
+        {
+            NotificationManager.current.RegisterNotifications(1);
+            NotificationManager.current.CancelAllLocalNotifications();
+            NotificationManager.current.RegisterNotifications(2);
+            NotificationManager.current.ScheduleLocalNotification(DateTime.Now.AddHours(1), 2, "test: registered later");
+            NotificationManager.current.CancelAllLocalNotifications();
+            Assert.False(IsScheduled("test: registered later"));
+        }
+
+        [Fact]
         public void ANotificationOfAnUnregisteredTypeIsNotScheduled()
         {
             NotificationManager.current.RegisterNotifications(1);

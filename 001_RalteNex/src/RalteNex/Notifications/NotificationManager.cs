@@ -47,7 +47,8 @@ namespace RalteNex.Notifications {
 			if (types == null)
 				return;
 			for (int i = 0; i < types.Length; i++)
-				_notificationTypes.Add(types[i]);
+				if (_notificationTypes.Add(types[i]))
+					_notificationTypesCache = null;
 		}
 		
 		public void Register(NotificationType types, bool remote) {}
@@ -62,8 +63,7 @@ namespace RalteNex.Notifications {
 		}
 		
 		public void CancelAllLocalNotifications() {
-			// The array is built on first cancel and never rebuilt, so types registered later are
-			// not cancelled.
+			// The array is built on the first cancel and built again after a new type is registered.
 			if (_notificationTypesCache == null) {
 				_notificationTypesCache = new int[_notificationTypes.Count];
 				_notificationTypes.CopyTo(_notificationTypesCache);
