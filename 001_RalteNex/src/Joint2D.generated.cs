@@ -59,7 +59,8 @@ public struct PPSpritePlayState {
 	}
 	/// <summary>
 	/// Marks the cookie finished before returning it to the pool, so holders see completion first.
-	/// The lists are cleared, not dropped, so they can be reused.
+	/// The lists are cleared, not dropped, so they can be reused; the slot states belong to the
+	/// animation and are dropped.
 	/// </summary>
 	internal void Cleanup()
 	{
@@ -74,6 +75,7 @@ public struct PPSpritePlayState {
 		if (slotHandlers != null) {
 			slotHandlers.Clear();
 		}
+		slotStates = null;
 		Animation = null;
 		Bundle = null;
 		IsReady = false;
