@@ -10,7 +10,7 @@ public class ParticleReference : MonoBehaviour, IPPOpacityControllable
     public Vector3 offset;
     public bool playOnAwake;
     public PPOpacityController opacityController;
-    private ParticleSystem[] _particles;
+    private ParticleSystem[] _particles = new ParticleSystem[0];
     private bool _particlesLoaded;
     private bool _playing;
     private bool _effectivePlaying;
@@ -64,6 +64,10 @@ public class ParticleReference : MonoBehaviour, IPPOpacityControllable
 
     public void Play()
     {
+        // Loaded first, so the initial state that loading sets does not overwrite this request.
+        if (!_particlesLoaded)
+            LoadParticles();
+
         _playing = true;
         // Play records the request even while hidden, so becoming visible later starts it.
         _effectivePlaying = _visible;
@@ -73,6 +77,9 @@ public class ParticleReference : MonoBehaviour, IPPOpacityControllable
 
     public void Stop()
     {
+        if (!_particlesLoaded)
+            LoadParticles();
+
         _playing = false;
         _effectivePlaying = false;
 
@@ -192,14 +199,17 @@ public class ParticleReference : MonoBehaviour, IPPOpacityControllable
             }
             else
             {
-                ParticleSystem particleComponent = (ParticleSystem)particleRefObject;
+                ParticleSystem particleComponent = particleRefObject as ParticleSystem;
                 if (particleComponent != null)
                 {
                     _particles = new ParticleSystem[1] { particleComponent };
                     particleObject = particleComponent.gameObject;
                 }
                 else
+                {
                     _particles = new ParticleSystem[0];
+                    particleObject = ((Component)particleRefObject).gameObject;
+                }
             }
 
             if (particleObject != null)
@@ -244,7 +254,7 @@ public class ParticleReference : MonoBehaviour, IPPOpacityControllable
             if (isGameObject)
                 _particles = rootObject.GetComponentsInChildren<ParticleSystem>();
             else
-                _particles = reference != null ? new ParticleSystem[1] { (ParticleSystem)reference } : new ParticleSystem[0];
+                _particles = reference is ParticleSystem ? new ParticleSystem[1] { (ParticleSystem)reference } : new ParticleSystem[0];
 
             for (int i = _particles.Length - 1; i >= 0; i--)
             {
