@@ -39,9 +39,9 @@ namespace RalteNex
 
             if (_touch == null)
             {
-                // Only starts watching when no touch is held; with several new presses, the last
-                // one found in the loop wins.
-                for (int i = touches.Count - 1; i >= 0; i--)
+                // Only starts watching when no touch is held; with several new presses, the first
+                // one found in the loop is watched.
+                for (int i = touches.Count - 1; i >= 0 && _touch == null; i--)
                 {
                     PPTouchInfo touch = touches[i];
                     if (touch.State == PPTouchState.Button)
