@@ -126,7 +126,7 @@ namespace ObvaLin
                 _background.opacity = t / 0.4f;
                 if (t > 0.1f)
                 {
-                    _opacityController.opacity = (t - 0.1f) / 0.4f;
+                    _opacityController.opacity = (t - 0.1f) / 0.3f;
                 }
                 yield return null;
                 t -= Time.deltaTime;
