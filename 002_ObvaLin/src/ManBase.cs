@@ -206,6 +206,10 @@ namespace ObvaLin
 				time += Time.deltaTime;
 			}
 
+			if ( tr == null ) {
+				yield break;
+			}
+
 			// Keeps the mirroring sign in x and sets y to the absolute value.
 			tr.localScale = new Vector3( tr.localScale.x, Mathf.Abs( tr.localScale.x ), 1 );
 			bubble.opacityController.opacity = 1.0f;
@@ -228,6 +232,10 @@ namespace ObvaLin
 				bubble.opacityController.opacity = ( 1 - t ) * ( 1 - t );
 				yield return null;
 				time += Time.deltaTime;
+			}
+
+			if ( tr == null ) {
+				yield break;
 			}
 
 			bubble.opacityController.opacity = 0.0f;
