@@ -62,6 +62,7 @@ namespace ObvaLin
 				// Facing is re-rolled after arrival so idle swimmers don't all face their last
 				// travel direction.
 				man.flip = UnityEngine.Random.value < 0.5f;
+				man.SetBubblePosition(BubblePositionIdle, man.flip);
 			}
 			_logic = null;
 		}

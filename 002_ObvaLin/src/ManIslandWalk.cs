@@ -160,6 +160,7 @@ namespace ObvaLin
 				var e = MoveCoroutine(manRoute, man, WalkSpeed);
 				while(e.MoveNext())
 					yield return e.Current;
+				man.SetBubblePosition(StartBubblePosition, man.flip);
 			}
 			_logic = null;
 		}

@@ -314,6 +314,7 @@ namespace ObvaLin
 				sprite.Play(state);
 				for (var i = 0; i < Tables.Hat.SwimSlots.Length; ++i)
 					sprite.SlotHandler(Tables.Hat.SwimSlots[i], _swimmerHatCallback ?? (_swimmerHatCallback = this._hats.OnSpriteSlotHandle));
+				sprite.Apply();
 				
 				StateSprite  sprite_state;
 				if (_statePoolSprite.Count == 0)
