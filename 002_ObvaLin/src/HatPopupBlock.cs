@@ -179,6 +179,7 @@ namespace ObvaLin
 			{
 				yield return null;
 			}
+			if(GameCore.current.tutorialData.stage != 9) yield break;
 			_tutorialArrow = Instantiate(arrowPrototype) as AnimationRightLeftMove;
 			_tutorialArrow.transform.parent = tutorialArrowSpot.transform;
 			_tutorialArrow.transform.localPosition = Vector3.zero;

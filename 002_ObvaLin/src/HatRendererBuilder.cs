@@ -114,8 +114,7 @@ namespace ObvaLin
             if (data.type == PPSpriteSlotEventType.Deactivate)
             {
                 if (!swimHat) Debug.LogWarning("Hat doesn't exist");
-                // This line runs even when the warning above fires.
-                UnityEngine.Object.Destroy(swimHat.gameObject);
+                else UnityEngine.Object.Destroy(swimHat.gameObject);
                 swimHat = null;
                 return;
             }

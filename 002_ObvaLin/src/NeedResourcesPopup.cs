@@ -227,14 +227,14 @@ namespace ObvaLin
 			int halfOfContainers;
 			// Same centering as HatPopupBlock.SetStats: with 2 containers and margin m, they sit
 			// at center -m/2 and +m/2.
-			if(activeConts%2==0)
+			if(resourceContainers.Count%2==0)
 			{
-				halfOfContainers = activeConts/2;
+				halfOfContainers = resourceContainers.Count/2;
 				x = centerObject.localPosition.x - (halfOfContainers*marginBetweenRes - 0.5f*marginBetweenRes);
 			}
 			else
 			{
-				halfOfContainers = Mathf.FloorToInt((float)(activeConts/2));
+				halfOfContainers = Mathf.FloorToInt((float)(resourceContainers.Count/2));
 				x = centerObject.localPosition.x - halfOfContainers*marginBetweenRes;
 			}
 			for(int i = 0; i< resourceContainers.Count; i++)

@@ -70,5 +70,51 @@ namespace ObvaLin.Tests
             Assert.Equal("e_beretroyal", loaded.mansInfo[0].hat);
             Assert.InRange(loaded.timeLeft, timeLeft - 5f, timeLeft);
         }
+
+        [Fact]
+        public void ASwimHatSlotEndingBeforeItBeganIsOnlyWarnedOf()
+        {
+            var data = new PPSpriteSlotEventData { type = PPSpriteSlotEventType.Deactivate };
+            new HatRendererBuilder(null, null).OnSpriteSlotHandle("hat", new GameObject("Swimmer").AddComponent<PPSprite>(), ref data);
+        }
+
+        [Fact]
+        public void TheHatTutorialsArrowIsNotMadeOnceTheTutorialHasEnded()
+        {
+            var core = GameTestHost.Start();
+            core.tutorialData.stage = Tutorial.TUTORIAL_HATS;
+            core.tutorialData.subStage = 3;
+            // Only the parts the tutorial arrow needs: the block and its popup refer to each other.
+            var block = new GameObject("HatPopupBlock").AddComponent<HatPopupBlock>();
+            block.arrowPrototype = GameTestHost.Build<AnimationRightLeftMove>();
+            block.tutorialArrowSpot = new GameObject("Spot").transform;
+            block.hatButton = new GameObject("Hat", typeof(PPSprite)).AddComponent<PPSpriteButton>();
+            block.StartCoroutine(block.WaitForSubStageFive());
+            EngineHost.RunFrame();
+            core.tutorialData.stage = Tutorial.TUTORIAL_NONE;
+            EngineHost.RunFrames(3);
+            Assert.Equal(0, block.tutorialArrowSpot.childCount);
+        }
+
+        [Fact]
+        public void ThreeMissingResourcesAreShownInTwoBlocksCentredOnThePopup()
+        {
+            GameTestHost.Start();
+            var popup = new GameObject("NeedResourcesPopup").AddComponent<NeedResourcesPopup>();
+            popup.centerObject = new GameObject("Center").transform;
+            popup.marginBetweenRes = 100;
+            foreach (var name in new[] { "Resource0", "Resource1" })
+            {
+                var block = new GameObject(name);
+                block.SetActive(false);
+                block.transform.parent = popup.transform;
+                new GameObject("Icon").AddComponent<PPSprite>().transform.parent = block.transform;
+                new GameObject("Text").AddComponent<PPTextMesh>().transform.parent = block.transform;
+            }
+
+            popup.SetToAdd(5, 3, 2, 0);
+            Assert.Equal(-50f, popup.transform.FindChild("Resource0").localPosition.x);
+            Assert.Equal(50f, popup.transform.FindChild("Resource1").localPosition.x);
+        }
     }
 }
