@@ -89,7 +89,7 @@ namespace ObvaLin
                 _fadeTransform.position = new Vector3(0, 0, z);
             }
 
-            _fade.gameObject.layer = t.gameObject.layer;
+            _fade.gameObject.layer = _transforms[_transforms.Count - 1].gameObject.layer;
             _fade.UpdateCamera();
         }
 

@@ -56,6 +56,7 @@ namespace ObvaLin
                 CheckResourceLoading());
 
             while (CheckLoading()) yield return null;
+            if (_isDone) yield break;
 
             isReady = true;
             _currentCoroutine = AppearCoroutine();
