@@ -612,7 +612,7 @@ namespace ObvaLin
 			}
 			else
 			{
-				_fadeTransform.position = new Vector3(0f, faderZ);
+				_fadeTransform.position = new Vector3(0f, 0f, faderZ);
 			}
 			_fade.gameObject.layer = t.gameObject.layer;
 			_fade.UpdateCamera();
