@@ -100,9 +100,10 @@ namespace ObvaLin.GameData {
             var path = saveDirectory + name + SaveFileExtension;
             bool success = false;
             try {
-                // File.Create truncates an existing file. Encoding.UTF8 makes StreamWriter start
-                // the file with a byte-order mark.
-                using (var fileStream = File.Create(path)) {
+                // The data is written to a temporary file that replaces the save only once it is
+                // complete, so a failed write leaves the previous save as it was. Encoding.UTF8
+                // makes StreamWriter start the file with a byte-order mark.
+                using (var fileStream = File.Create(path + ".tmp")) {
                     using (var sw = new StreamWriter(fileStream, Encoding.UTF8)) {
                         var json = new JsonWriter(sw);
                         // With Validate off, LitJSON does not check the sequence of properties and
@@ -113,6 +114,7 @@ namespace ObvaLin.GameData {
                         writer(data, json);
                     }
                 }
+                File.Move(path + ".tmp", path, true);
                 success = true;
             } catch {
                 success = false;
