@@ -83,5 +83,30 @@ namespace ObvaLin.Tests
             Assert.Equal(earned, loaded.GetCoinsFromLastSession());
             Assert.Equal(0, loaded.GetCoinsFromLastSession());
         }
+
+        [Fact]
+        public void ASaveWhoseWriteFailsKeepsThePreviousSave()
+        {
+            var core = GameTestHost.Start();
+            var file = GameTestHost.SaveOnPause();
+            var saved = File.ReadAllText(file);
+            var result = DataManager.current.Save(core.dataId, w => { w.WriteObjectStart(); throw new IOException("disk full"); });
+            EngineHost.RunFrame(0f);
+            Assert.Equal((true, false), (result.IsCompleted, result.IsSuccessful));
+            Assert.Equal(saved, File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void ALoadedSaveOrANewGameKeepsNoRolledMedalsFromBefore()
+        {
+            var core = GameTestHost.Start();
+            GameTestHost.SaveOnPause();
+            core.AddRolledMedals(3);
+            Assert.True(DataManager.current.Load(core).IsSuccessful);
+            Assert.Equal(0, core.GetTotalMedals());
+            core.AddRolledMedals(3);
+            core.StartNew();
+            Assert.Equal(0, core.GetTotalMedals());
+        }
     }
 }

@@ -841,8 +841,7 @@ namespace ObvaLin.Core {
         }
 
         /// <summary>
-        /// Medals rolled and the hidden counters are not reset here. The hidden counters are zeroed
-        /// on each scene load.
+        /// The hidden counters are not reset here; they are zeroed on each scene load.
         /// </summary>
         private void Reset() {
 
@@ -859,6 +858,7 @@ namespace ObvaLin.Core {
 			_pearlsGathered = 0;
 
 			_medalsSpent = 0;
+			_medalsRolled = 0;
 
             shells = 0;
             stars = 0;
