@@ -66,10 +66,10 @@ namespace ObvaLin
          for (int i = 0, iend = _events.Count; i < iend; ++i) {
             if (_events[i] == handler) {
                _events.RemoveAt(i);
-               // Also removing it from the pending snapshot means a handler removed during a Fire
-               // is not called later in that same Fire.
+               // Also removing it from the pending snapshots means a handler removed during a Fire
+               // is not called later in that Fire, nor in an outer Fire still running.
                if (_currentEvents != null)
-                  _currentEvents.Remove(handler);
+                  _currentEvents.RemoveAll(h => h == handler);
                return true;
             }
          }
@@ -97,15 +97,20 @@ namespace ObvaLin
                continue;
             }
 
-            _currentEvents.Add(handler);
+            _currentEvents.Insert(index, handler);
             ++index;
          }
+         // A null entry ends this Fire's handlers. They go before those still pending in an outer
+         // Fire, so a Fire nested inside a handler calls only its own, with its own data.
+         _currentEvents.Insert(index, null);
 
          // Handlers are taken off the front one at a time so that removals made by a running
-         // handler are seen; a Fire nested inside a handler shares this same list.
+         // handler are seen.
          while (_currentEvents.Count > 0) {
             System.Delegate handler = _currentEvents[0];
             _currentEvents.RemoveAt(0);
+            if (handler == null)
+               break;
 
             FireHandler(handler, data);
          }
@@ -281,17 +286,14 @@ namespace ObvaLin
             if (kv.Value == handler)
             {
                _events.RemoveAt(index);
-               // While this id is being dispatched, the handler is also dropped from the pending
-               // snapshot so it will not run later in that dispatch.
-               if (_currentId == id)
+               // While a dispatch is running, the handler is also dropped from the pending
+               // snapshots so it will not run later in that dispatch or an outer one.
+               if (_currentId != null)
                {
-                  for (int i = 0; i < _currentEvents.Count; ++i)
+                  for (int i = _currentEvents.Count - 1; i >= 0; --i)
                   {
-                     if (_currentEvents[i].Value == handler)
-                     {
+                     if (_currentEvents[i].Key == id && _currentEvents[i].Value == handler)
                         _currentEvents.RemoveAt(i);
-                        break;
-                     }
                   }
                }
                return true;
@@ -313,10 +315,10 @@ namespace ObvaLin
                ++count;
             }
             _events.RemoveRange(index, count);
-            // Clearing the snapshot stops the listeners still pending in the current dispatch from
-            // being called.
-            if (_currentId == id)
-               _currentEvents.Clear();
+            // Dropping them from the snapshots stops the listeners still pending in the running
+            // dispatches from being called.
+            if (_currentId != null)
+               _currentEvents.RemoveAll(e => e.Key == id && e.Value != null);
          }
       }
 
@@ -341,7 +343,9 @@ namespace ObvaLin
 
          // Marks which id is in flight so that removals made during callbacks can reach the
          // snapshot.
+         int? outerId = _currentId;
          _currentId = id;
+         int pending = 0;
          while (index < _events.Count)
          {
             KeyValuePair<int, EventHandler<T>> e = _events[index];
@@ -356,20 +360,24 @@ namespace ObvaLin
                _events.RemoveAt(index);
                continue;
             }
-            _currentEvents.Add(new KeyValuePair<int, EventHandler<T>>(id, callback));
+            _currentEvents.Insert(pending++, new KeyValuePair<int, EventHandler<T>>(id, callback));
             ++index;
          }
+         // An entry without a callback ends this dispatch's callbacks. They go before those still
+         // pending in an outer dispatch, so a dispatch nested inside a callback calls only its own.
+         _currentEvents.Insert(pending, default(KeyValuePair<int, EventHandler<T>>));
 
          while (_currentEvents.Count > 0)
          {
             KeyValuePair<int, EventHandler<T>> e = _currentEvents[0];
             _currentEvents.RemoveAt(0);
             EventHandler<T> callback = e.Value;
+            if (callback == null)
+               break;
             callback(e.Key, data);
          }
-         // A dispatch nested inside a callback also resets this on return, even if an outer
-         // dispatch is still running.
-         _currentId = null;
+         // A dispatch nested inside a callback gives the outer dispatch's id back on return.
+         _currentId = outerId;
       }
 
       // Conforming to SortedList<T>
