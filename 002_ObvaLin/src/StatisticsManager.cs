@@ -104,10 +104,10 @@ namespace ObvaLin
 		{
 			try
 			{
-				// Price is sent in hundredths, truncated. For example, 1.99 becomes 199. Any
+				// Price is sent in hundredths, rounded. For example, 1.99 becomes 199. Any
 				// exception from the SDK is swallowed so a purchase never fails because of
 				// analytics.
-				GameAnalytics.NewBusinessEventGooglePlay(currency, (int)(price * 100.0), type, title, "unknown", purchaseData, purchaseSignature);
+				GameAnalytics.NewBusinessEventGooglePlay(currency, (int)System.Math.Round(price * 100.0), type, title, "unknown", purchaseData, purchaseSignature);
 			}
 			catch
 			{

@@ -76,5 +76,16 @@ namespace ObvaLin.Tests
             Assert.True(success);
             Assert.False(JavaBilling.IsOwned("test.kept"));
         }
+
+        [Fact]
+        public void APurchaseIsReportedAtItsPriceInHundredths()
+        {
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try { StatisticsManager.current.LogPurchase("Pearls", "token", "pearls", "Pearls", 0.29, "USD", null, "data", "signature"); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("business event: 29 USD", log.ToString());
+        }
     }
 }
