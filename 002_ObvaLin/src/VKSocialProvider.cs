@@ -453,13 +453,11 @@ namespace ObvaLin
 				return;
 			
 			// The list is cleared only after a successful reply; a reply without "items" leaves it
-			// empty and fires no change.
+			// empty, and listeners are told either way.
 			_invitees.Clear();
 			
 			JArray list = result.Response.Array("items");
-			if(list == null)
-				return;
-			for(int i = 0; i < list.Count; i++)
+			for(int i = 0; list != null && i < list.Count; i++)
 			{
 				JObject item = list[i].Object();
 				if(item != null)
