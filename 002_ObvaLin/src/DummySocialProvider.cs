@@ -9,6 +9,8 @@ namespace ObvaLin {
 
 		public const string ProviderId = "dummy";
 		
+		private AlertPopup _rewardPopup;
+		
 		public DummySocialProvider(SocialManager manager, MonoBehaviour coroutineHost): base(manager, coroutineHost) {
 		}
 		
@@ -56,8 +58,8 @@ namespace ObvaLin {
 		}
 		
 		/// <summary>
-		/// Sets attached and notifies twice; mainRewardCollected blocks a second grant only after a
-		/// popup closes, so both checks may open reward popups.
+		/// Sets attached and notifies twice; the second check opens no reward popup while the first
+		/// is still open.
 		/// </summary>
 		private IEnumerator DummyFriendsCoroutine()
 		{
@@ -77,8 +79,8 @@ namespace ObvaLin {
 		private void DummyCheckMainReward() {
 
 			if (GlobalSingleton<GameCore>.current.socialData.GetMediaData(DummySocialProvider.ProviderId).Bool("attached")
-			    && !GlobalSingleton<GameCore>.current.socialData.mainRewardCollected) {
-				var popup = Popup.Spawn<AlertPopup>(Resources.Load<AlertPopup>("Social/DummyRewardPopup"));
+			    && !GlobalSingleton<GameCore>.current.socialData.mainRewardCollected && !_rewardPopup) {
+				var popup = _rewardPopup = Popup.Spawn<AlertPopup>(Resources.Load<AlertPopup>("Social/DummyRewardPopup"));
 				popup.onClose = delegate(AlertPopup p) {
 					// Checked again on close, so only the first of several open reward popups
 					// grants the 10 pearls.

@@ -33,5 +33,26 @@ namespace ObvaLin.Tests
             TapFriendsPearl();
             Assert.Equal(pearls + 3, core.pearls);
         }
+
+        [Fact]
+        public void ConfirmingTheDummyConnectOpensOneRewardPopup()
+        {
+            var core = GameTestHost.Start();
+            EngineHost.AddPrefab("Social/DummyLoginPopup", GameTestHost.Build<PromptPopup>(false));
+            EngineHost.AddPrefab("Social/DummyRewardPopup", GameTestHost.Build<AlertPopup>(false));
+            new DummySocialProvider(SocialManager.current, new GameObject("Host").AddComponent<TouchLayerArea>()).ShowConnectUI();
+            EngineHost.RunFrame();
+            // The stand-in's buttons never fire, so the answer is given as the Yes button gives it.
+            var prompt = Assert.Single(Object.FindObjectsOfType<PromptPopup>());
+            typeof(PromptPopup).GetProperty("result").SetValue(prompt, PromptPopupResult.Yes);
+            prompt.onResult(prompt);
+            for (int i = 0; i < 5; ++i) EngineHost.RunFrame(0.1f);
+
+            int pearls = core.pearls;
+            var popup = Assert.Single(Object.FindObjectsOfType<AlertPopup>());
+            popup.okButton.Tap(popup.okButton);
+            EngineHost.RunFrames(3);
+            Assert.Equal(pearls + 10, core.pearls);
+        }
     }
 }
