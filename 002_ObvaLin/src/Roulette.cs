@@ -314,8 +314,10 @@ namespace ObvaLin
 
         public void Collect(PPButtonBase b)
         {
-            // Disabled at once so a second tap cannot start another fly animation.
+            // Disabled at once so a second tap cannot start another fly animation, nor a respin
+            // swap the reward being collected.
             b.enabled = false;
+            againButton.IsEnabled = false;
 
             ResourceType reward = _spin.resultReward;
             Transform flyTo = null;

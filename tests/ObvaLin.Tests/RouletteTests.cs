@@ -51,6 +51,8 @@ namespace ObvaLin.Tests
             Assert.Equal(second, (core.shells, core.stars));
             Turn();
             wheel.Collect(wheel.okButton);
+            // While the prize flies to the top bar, no respin can swap it.
+            Assert.False(wheel.againButton.IsEnabled);
             Turn();
             Assert.Equal(second, (core.displayShells, core.displayStars));
             Assert.True(wheel == null);
