@@ -153,8 +153,19 @@ namespace ObvaLin
 
 		IEnumerator TextureLoaderCoroutine(VKInvitee invitee)
 		{
-			// Chooses the retina or default photo URL to match the display.
-			_textureLoader = new WWW(AutoSingletonBehaviour<PPGraphicsCore>.current.isRetina ? invitee.photoUrlRetina : invitee.photoUrlDefault);
+			// Chooses the retina or default photo URL to match the display. A friend without that
+			// photo field has no URL, which hides the photo area as a failed download does.
+			string url = AutoSingletonBehaviour<PPGraphicsCore>.current.isRetina ? invitee.photoUrlRetina : invitee.photoUrlDefault;
+			if (string.IsNullOrEmpty(url))
+			{
+				this.userPhoto.opacity = 0;
+
+				_textureLoaderCoroutine = null;
+
+				yield break;
+			}
+
+			_textureLoader = new WWW(url);
 			
 			while (!_textureLoader.isDone)
 			{
