@@ -36,8 +36,9 @@ namespace ObvaLin {
 				// Speed is split between the axes by their share of the Manhattan distance, e.g.
 				// dx 3 and dy 1 give 75% and 25%.
 				float wholeDistance = Mathf.Abs(distanceX) + Mathf.Abs(distanceY);
-				// A target already reached makes wholeDistance zero and the shares NaN.
-				float xPart = Mathf.Abs(distanceX) / wholeDistance;
+				// A target already reached makes wholeDistance zero; y then takes the whole speed
+				// and the first frame snaps to the target.
+				float xPart = wholeDistance > 0 ? Mathf.Abs(distanceX) / wholeDistance : 0;
 				float yPart = 1f - xPart;
 
 				_speedX = xPart * speed * Mathf.Sign(distanceX);

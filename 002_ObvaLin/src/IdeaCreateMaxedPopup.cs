@@ -65,9 +65,8 @@ namespace ObvaLin
 
 				} else {
 					
-					// Range(0,100) returns 0..99 and the test is <=, so a turtleChance of 0 still
-					// hits 1 time in 100.
-					data.hasTurtles = Random.Range (0, 100) <= turtleChance;
+					// Range(0,100) returns 0..99, so turtles come turtleChance times in 100.
+					data.hasTurtles = Random.Range (0, 100) < turtleChance;
 					
 					(data.hasTurtles ? rouletteGoldTurtlePrototype : rouletteGoldPrototype).MakeSpin (out data.spin);
 					
@@ -189,7 +188,7 @@ namespace ObvaLin
 			
 			// Without precomputed data the turtle roll is made again here, using the same chance
 			// as MakeData.
-			if ((_dataSet && _data.hasTurtles) || (! _dataSet && Random.Range (0, 100) <= turtleChance)) {//Show turtles
+			if ((_dataSet && _data.hasTurtles) || (! _dataSet && Random.Range (0, 100) < turtleChance)) {//Show turtles
 				_roulette = Instantiate (rouletteGoldTurtlePrototype, new Vector3 (0, 0, -10), Quaternion.identity) as Roulette;
 			}
 			else {//Show good roulette 
@@ -283,11 +282,13 @@ namespace ObvaLin
 			
 			yield return StartCoroutine(WaitScaleEnd());
 			
+			float right = fillBar.crop.right;
 			while(fillBar.crop.right > crop)
 			{
+				right -= fillSpeed*Time.deltaTime;
 				fillBar.crop = new RectOffset(
 						0, 
-					fillBar.crop.right - (int)(fillSpeed*Time.deltaTime), 
+					(int)right, 
 						0, 
 						0
 				);

@@ -262,11 +262,13 @@ namespace ObvaLin
 
 			yield return StartCoroutine(WaitScaleEnd());
 			
+			float right = fillBar.crop.right;
 			while(fillBar.crop.right > crop)
 			{
+				right -= fillSpeed*Time.deltaTime;
 				fillBar.crop = new RectOffset(
 						0, 
-						fillBar.crop.right - (int)(fillSpeed*Time.deltaTime), 
+						(int)right, 
 						0, 
 						0
 						);

@@ -1,6 +1,7 @@
 using System.Linq;
 using ObvaLin.Core;
 using ObvaLin.GameData;
+using RalteNex;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +79,78 @@ namespace ObvaLin.Tests
             Assert.Null(man);
             Assert.Equal(2, lot.level);
             Assert.Equal(3, lot.mansInfo.Select(m => m.type).Distinct().Count());
+        }
+
+        /// <summary>A collected-idea popup over a bar of the given width, opened and appeared.</summary>
+        static T OpenPopup<T>(float barWidth) where T : IdeaCreatePopupBase
+        {
+            var game = new GameObject("MiniGame").AddComponent<MiniGame>();
+            game.enabled = false;
+            var popup = GameTestHost.Build<T>(false);
+            popup.fillBar.spriteBundle = new PPSpriteBundle { atlases = new[] { new PPSpriteAtlas {
+                animationNames = new[] { "bar" }, animations = new[] { new PPSpriteAnimationInfo() },
+                sprites = new[] { new PPSpriteInfo { spriteArea = new Rect(0f, 0f, barWidth, 10f) } } } } };
+            popup.fillBar.sprite = "bar";
+            popup.SetItem(new ItemAtField());
+            popup.gameObject.SetActive(true);
+            for (int i = 0; i < 30 && !popup.isAppeared; ++i) EngineHost.RunFrame(1f / 60f);
+            Assert.True(popup.isAppeared);
+            return popup;
+        }
+
+        [Fact]
+        public void ANarrowFillBarStillFillsAtSixtyFramesASecond()
+        {
+            GameTestHost.Start();
+            // Three of five items on a 50 pixel bar: 10 pixels to fill at 30 pixels a second.
+            var idea = OpenPopup<IdeaCreatePopup>(50f);
+            // Three of ten medal items on a 100 pixel bar: the same step and speed.
+            var medal = OpenPopup<IdeaCreateMaxedPopup>(100f);
+            idea.StartCoroutine(idea.UpdateFillBar(3, false, false));
+            medal.StartCoroutine(medal.UpdateFillBar(3, false, false));
+            Assert.Equal((30, 80), (idea.fillBar.crop.right, medal.fillBar.crop.right));
+            for (int i = 0; i < 60; ++i) EngineHost.RunFrame(1f / 60f);
+            Assert.Equal((20, 70), (idea.fillBar.crop.right, medal.fillBar.crop.right));
+        }
+
+        [Fact]
+        public void ATreasureRewardShowsTurtlesAsOftenAsTheirChance()
+        {
+            var core = GameTestHost.Start();
+            // A lot at its treasure medal: one item to find it, 25 to max it, 50 medal items.
+            for (int i = 0; i < 1 + Tables.MaxLotItems + 5 * Tables.LotItemsPerMedal; ++i) core.IncrementLot(0, 1);
+            Assert.Equal(Lot.MedalsType.Treasure, core.FindLot(0, 1).medal);
+            var popup = GameTestHost.Build<IdeaCreateMaxedPopup>(false);
+            foreach (var wheel in new[] { popup.rouletteGoldPrototype, popup.rouletteGoldTurtlePrototype })
+            {
+                wheel.panel.objectsResources = new[] { Roulette.ResourceType.Gold, Roulette.ResourceType.Gold };
+                wheel.panel.rotateSpeed = wheel.panel.speedSlowDown = 180f;
+                wheel.panel.rouletteBack.sectorsAngles = new[] { new IntVector2(0, 179), new IntVector2(180, 359) };
+            }
+            var item = new ItemAtField { zoneIndex = 0, lotIndex = 1 };
+            Random.seed = 7;
+            int turtles = 0;
+            IdeaCreatePopupData data;
+            for (int i = 0; i < 500; ++i)
+            {
+                popup.MakeData(item, out data);
+                Assert.True(data.justMaxed && data.treasure && data.hasSpin);
+                if (data.hasTurtles) ++turtles;
+            }
+            Assert.Equal(0, turtles);
+        }
+
+        [Fact]
+        public void AGatheredItemFliesToItsSpotEvenWhenItIsThereAlready()
+        {
+            EngineHost.Reset();
+            var item = new GameObject("Item").AddComponent<AnimationTranslateTo>();
+            item.transform.position = new Vector3(40f, -20f, 0f);
+            item.target = new Vector3(40f, -20f, -1f);
+            item.speed = 200f;
+            item.StartCoroutine(item.Animate());
+            EngineHost.RunFrames(2);
+            Assert.Equal(item.target, item.transform.position);
         }
     }
 }
