@@ -37,6 +37,8 @@ namespace ObvaLin {
 		protected override void OnDestroy() {
 			// Restores music that was muted for the video, in case the popup closes during an ad.
 			PPSoundManager.current.musicVolumeLocal = 1f;
+			// Ad events after this are no longer this popup's.
+			Heyzap.HZIncentivizedAd.SetDisplayListener(null);
 			
 			base.OnDestroy();
 		}

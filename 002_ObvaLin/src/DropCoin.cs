@@ -236,9 +236,7 @@ namespace ObvaLin
 			for (int i = 0; i < coinsCount; i++) {
 				int speed = UnityEngine.Random.Range(150, 200);
 				countDegree += degreesPerItem;
-				// Mathf.Cos and Sin take radians, so these integer angles spread the directions
-				// unevenly rather than around a circle.
-				Vector2 vect = new Vector2(Mathf.Cos (countDegree) * speed, Mathf.Sin (countDegree) * speed);
+				Vector2 vect = new Vector2(Mathf.Cos (countDegree * Mathf.Deg2Rad) * speed, Mathf.Sin (countDegree * Mathf.Deg2Rad) * speed);
 				vectors.Add(vect);
 			}
 

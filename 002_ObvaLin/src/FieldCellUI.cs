@@ -21,6 +21,7 @@ namespace ObvaLin {
 		private PPSprite _sprite;
 		private bool _isAppeared = false;
 		private int _coinValue;
+		private Vector3 _elementPosition;
 
 		public string type;
 
@@ -31,6 +32,7 @@ namespace ObvaLin {
 			_sprite = GetComponent<PPSprite>();
 			// Cell sprite set follows the current zone.
 			_sprite.spriteBundle = uiJob.zonesSpriteBundles[MiniGame.ZoneIndex];
+			_elementPosition = cellElementSprite.transform.localPosition;
 			
 			// Event 2 is the field reset; every cell goes back to closed then.
 			MiniGame.current.events.AddEventListener(2, RefreshCell);
@@ -80,13 +82,13 @@ namespace ObvaLin {
 					break;
 			}
 
+			Vector3 oldPos = cellElementSprite.transform.position;
 			//Needed to avoid two objects overlapping each other.
 			cellElementSprite.transform.position = new Vector3(cellElementSprite.transform.position.x, 
 			                                                   cellElementSprite.transform.position.y, 
 			                                                   cellElementSprite.transform.position.z - 0.01f*(indexI + indexJ));
 
 			isGathered = true;
-			Vector3 oldPos = cellElementSprite.transform.position;
 
 			AnimationTranslateTo animation = cellElementSprite.gameObject.AddComponent<AnimationTranslateTo>();
 			animation.target = uiJob.PickGatherSpotByType(type).position;
@@ -133,6 +135,8 @@ namespace ObvaLin {
 			_button.IsEnabled = true;
 			cloudObj.gameObject.SetActive(false);
 			cellElementSprite.gameObject.SetActive(false);
+			// Undoes the depth a reveal gave the item, so it does not add up over the rounds.
+			cellElementSprite.transform.localPosition = _elementPosition;
 			cellBackSprite.gameObject.SetActive(false);
 		}
 

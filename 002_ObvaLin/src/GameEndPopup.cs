@@ -201,7 +201,7 @@ namespace ObvaLin
 			
 			coinsIcon.transform.position = new Vector3(newIconPosX, coinsIcon.transform.position.y, coinsIcon.transform.position.z);
 			
-			float newCoinsPosX = newIconPosX + iconCoinsMargin;
+			float newCoinsPosX = newIconPosX + iconWidth/2 + iconCoinsMargin;
 			
 			coinsCollectedText.transform.position = new Vector3(newCoinsPosX, coinsCollectedText.transform.position.y, coinsCollectedText.transform.position.z);
 		}
