@@ -20,14 +20,14 @@ public class ValueAnimation : MonoBehaviour
     public Action<ValueAnimation> FinalCallback;
     #endregion
 
-    private float vector;
+    private float rate;
     private float timeElapsed = 0;
 
     private void Start()
     {
         // Rate per second; e.g. 0 to 10 over 2 seconds gives 5. A Duration of zero gives an
         // infinite or NaN rate, though the first update ends at StopValue anyway.
-        vector = (StopValue - StartValue) / Duration;
+        rate = (StopValue - StartValue) / Duration;
 
         CurrentValue = StartValue;
         if (ValueCallback != null)
@@ -68,7 +68,7 @@ public class ValueAnimation : MonoBehaviour
         }
         else
         {
-            CurrentValue = StartValue + timeElapsed * vector;
+            CurrentValue = StartValue + timeElapsed * rate;
 
             if (ValueCallback != null)
                 ValueCallback(this);
