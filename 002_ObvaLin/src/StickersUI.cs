@@ -98,21 +98,21 @@ namespace ObvaLin
 
 			float x;
 			
-			int nrem;
+			int halfCount;
 			
 			// Centres the row on dotCenter. Example: 4 dots with margin 10 start at center minus
 			// 15, giving -15, -5, 5, 15; 3 dots start at minus 10.
 			if(_maxNum%2 == 0)
 			{
-				nrem = _maxNum/2;
+				halfCount = _maxNum/2;
 				
-				x = dotCenter.localPosition.x - (nrem*dotMargin - 0.5f*dotMargin);
+				x = dotCenter.localPosition.x - (halfCount*dotMargin - 0.5f*dotMargin);
 			}
 			else
 			{
-				nrem = Mathf.FloorToInt(_maxNum/2);
+				halfCount = Mathf.FloorToInt(_maxNum/2);
 				
-				x = dotCenter.localPosition.x - nrem*dotMargin;
+				x = dotCenter.localPosition.x - halfCount*dotMargin;
 			}
 
 			for(int i = 0; i < _maxNum; ++i)

@@ -354,7 +354,7 @@ namespace ObvaLin
 			int nStickers = newStikerList.Count;
 
 			float x;
-			int nrem;
+			int halfCount;
 			
 			// The margin is multiplied by the scale of the sticker container because positions
 			// here are in world space, unlike CenterStickersHorizontal, which works in local
@@ -364,15 +364,15 @@ namespace ObvaLin
 			
 			if(nStickers%2 == 0)
 			{
-				nrem = nStickers/2;
+				halfCount = nStickers/2;
 				
-				x = stickerZoneCenter.position.x - (nrem*appliedStickerMargin - 0.5f*appliedStickerMargin);
+				x = stickerZoneCenter.position.x - (halfCount*appliedStickerMargin - 0.5f*appliedStickerMargin);
 			}
 			else
 			{
-				nrem = Mathf.FloorToInt(nStickers/2);
+				halfCount = Mathf.FloorToInt(nStickers/2);
 				
-				x = stickerZoneCenter.position.x - nrem*appliedStickerMargin;
+				x = stickerZoneCenter.position.x - halfCount*appliedStickerMargin;
 			}
 
 			for(int i = 0; i < nStickers; ++i)
@@ -600,19 +600,19 @@ namespace ObvaLin
 		public void CenterStickersHorizontal(int stickersCount)
 		{
 			float x;
-			int nrem;
+			int halfCount;
 
 			if(stickersCount%2 == 0)
 			{
-				nrem = stickersCount/2;
+				halfCount = stickersCount/2;
 
-				x = stickerZoneCenter.localPosition.x - (nrem*stickerMargin - 0.5f*stickerMargin);
+				x = stickerZoneCenter.localPosition.x - (halfCount*stickerMargin - 0.5f*stickerMargin);
 			}
 			else
 			{
-				nrem = Mathf.FloorToInt(stickersCount/2);
+				halfCount = Mathf.FloorToInt(stickersCount/2);
 
-				x = stickerZoneCenter.localPosition.x - nrem*stickerMargin;
+				x = stickerZoneCenter.localPosition.x - halfCount*stickerMargin;
 			}
 
 			for(int i = 0; i < stickersCount; ++i)
