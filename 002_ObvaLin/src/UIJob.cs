@@ -252,7 +252,7 @@ namespace ObvaLin
 			{
 				AttempsEndPopup popup = (AttempsEndPopup)Instantiate(attemptsEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
 				popup.gameObject.SetActive(true);
-				popup.events.AddEventListener(0, ShowLeftSlotsAndEnd);
+				popup.events.AddEventListener(AttempsEndPopup.AttemptsEndPopupClose, ShowLeftSlotsAndEnd);
 			}
 
 			MiniGame.current.EnableControls();
@@ -576,7 +576,7 @@ namespace ObvaLin
 				popup.SetData(ref data);
 				popup.gameObject.SetActive(true);
 				popup.SetItem(itemCollected);
-				popup.events.AddEventListener(0, ChangeIdeaPopupActive);
+				popup.events.AddEventListener(IdeaCreatePopupBase.IdeaCreatePopupClose, ChangeIdeaPopupActive);
 			}
 
 			MiniGame.current.EnableControls();
