@@ -19,7 +19,7 @@ namespace ObvaLin
 
 		public ManBase Create( ManIslandBase island, PPOpacityController opacityController, LotUI lotUi )
 		{
-			ManBase man = ManBase.Create( _prototype, island, opacityController, ( ManInfo )null );
+			ManBase man = ManBase.Create( _prototype, island, opacityController, null );
 			ManLWF lwfMan = man as ManLWF;
 			if ( lwfMan ) {
 				lwfMan.lwfName = _name;

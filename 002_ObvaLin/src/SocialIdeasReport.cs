@@ -36,9 +36,9 @@ namespace ObvaLin
 		public void FromJson(JObject obj)
 		{
 			// Keys that ToJson omitted for zero counts are read back through JValue.Int.
-			this.ideas = ((JValue)obj).Int("ideas");
-			this.medals = ((JValue)obj).Int("medals");
-			this.hats = ((JValue)obj).Int("hats");
+			this.ideas = obj.Int("ideas");
+			this.medals = obj.Int("medals");
+			this.hats = obj.Int("hats");
 		}
 	}
 }

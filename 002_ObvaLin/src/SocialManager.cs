@@ -50,7 +50,7 @@ namespace ObvaLin
 		protected override void DoAwake()
 		{
 			// Always the VK provider, so the null check below never fails here.
-			this.provider = (SocialProvider)new VKSocialProvider(this, _helper);
+			this.provider = new VKSocialProvider(this, _helper);
 			if (this.provider != null)
 			{
 				this.provider.Initialize();
