@@ -16,11 +16,8 @@ namespace ObvaLin
 
         public static ShineLeftPopup Create(float z)
         {
-            ShineLeftPopup popup =
-                Instantiate(Resources.Load("Prefabs/ShineLeftPopup", typeof(ShineLeftPopup)), new Vector3(0, 0, z), Quaternion.identity) 
+            return Instantiate(Resources.Load("Prefabs/ShineLeftPopup", typeof(ShineLeftPopup)), new Vector3(0, 0, z), Quaternion.identity) 
 					as ShineLeftPopup;
-
-            return popup;
         }
         
         protected override void OnConfigure()

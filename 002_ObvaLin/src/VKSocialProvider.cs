@@ -43,8 +43,7 @@ namespace ObvaLin
 					if(!value.EndsWith("/"))
 						value += "/";
 					
-					const string defaultUrl = VKApiDefaultUrl;
-					if(value == defaultUrl)
+					if(value == VKApiDefaultUrl)
 						value = null;
 				}
 				
