@@ -44,9 +44,9 @@ namespace ObvaLin
 			Boolean	firstLocked=true;
 			Vector3	p=Vector3.zero;
 
-			_slots=new Transform[6];
+			_slots=new Transform[Tables.MaxZones];
 
-			for(Int32 i=0;i<6;i++)
+			for(Int32 i=0;i<Tables.MaxZones;i++)
 			{
 				var	zone=gameCore.GetZone(i);
 				
@@ -153,7 +153,7 @@ namespace ObvaLin
 
 			// The ZoneSelectBlock check keeps an existing purchasable row from being rebuilt.
 			// Index 5 takes the medals block, as in OnConfigureContent.
-			if(nextIndex>=6||_slots[nextIndex].GetComponent<ZoneSelectBlock>()!=null)
+			if(nextIndex>=Tables.MaxZones||_slots[nextIndex].GetComponent<ZoneSelectBlock>()!=null)
 				return;
 
 			zone=GlobalSingleton<GameCore>.current.GetZone(nextIndex);
