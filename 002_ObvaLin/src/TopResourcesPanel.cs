@@ -22,7 +22,7 @@ namespace ObvaLin
 
             // At tutorial stage 9, waits for substage 4 and then marks the counts the two hats
             // cost.
-            if (GlobalSingleton<GameCore>.current.tutorialData.stage == 9)
+            if (GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
             {
                 StartCoroutine(WaitForResourcesRecieve());
             }

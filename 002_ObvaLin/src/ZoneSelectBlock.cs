@@ -45,7 +45,7 @@ namespace ObvaLin
 			gameData.ZoneUnlocked.AddListener(OnUnlockedChanged);
 
 			// In early tutorial the first zone blinks to guide the player.
-			if(GameCore.current.tutorialData.stage < 2 && zone.index == 0)
+			if(GameCore.current.tutorialData.stage < Tutorial.TUTORIAL_INTRO_MINI && zone.index == 0)
 				StartCoroutine(StartBlinking());
 		}
 
@@ -55,7 +55,7 @@ namespace ObvaLin
 			while(MainGame.current.tutorial.anna != null)
 				yield return null;
 
-			while(GameCore.current.tutorialData.stage < 2 || GameCore.current.tutorialData.stage == 6){
+			while(GameCore.current.tutorialData.stage < Tutorial.TUTORIAL_INTRO_MINI || GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY){
 				// The button may be destroyed during the waits, which ends the loop.
 				if(button == null)
 					yield break;
@@ -100,7 +100,7 @@ namespace ObvaLin
 			}
 				
 			this._popup.isLocked = true;
-			if(GameCore.current.tutorialData.stage < 2)
+			if(GameCore.current.tutorialData.stage < Tutorial.TUTORIAL_INTRO_MINI)
 				MainGame.current.tutorial.NextStep ();
 			this.spendSound.Play();
 			MiniGame.StartMiniGame(this._zone.index);
@@ -152,7 +152,7 @@ namespace ObvaLin
 			this.unlockedOpacity.opacity = 0f;
 			this.lockedLabel.opacity = 1.0f;
 			// In tutorial stage 6 it blinks only if the player can afford the unlock.
-			if(GameCore.current.tutorialData.stage == 6)
+			if(GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY)
 			if(GameCore.current.coins >= this._cost)
 				StartCoroutine(StartBlinking());
 		}

@@ -30,7 +30,7 @@ namespace ObvaLin
 		{
 			// The close button is shown at once only past the tutorial point; otherwise it appears
 			// when the coroutine sees the required stage.
-			if(GlobalSingleton<GameCore>.current.tutorialData.stage>2||
+			if(GlobalSingleton<GameCore>.current.tutorialData.stage>Tutorial.TUTORIAL_INTRO_MINI||
 				GlobalSingleton<GameCore>.current.tutorialData.subStage>6)
 				closeButton.gameObject.SetActive(true);
 			else
@@ -121,7 +121,7 @@ namespace ObvaLin
 		
 		public IEnumerator WaitForTutorialStage()
 		{
-			while(GlobalSingleton<GameCore>.current.tutorialData.stage<=2
+			while(GlobalSingleton<GameCore>.current.tutorialData.stage<=Tutorial.TUTORIAL_INTRO_MINI
 			      &&GlobalSingleton<GameCore>.current.tutorialData.subStage<=6)
 			{
 				yield return null;

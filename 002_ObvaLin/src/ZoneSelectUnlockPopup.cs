@@ -93,7 +93,7 @@ namespace ObvaLin
 
 			// In tutorial stage 6, when the player can afford the coin price, the yes button
 			// blinks to guide the tap.
-			if(GlobalSingleton<GameCore>.current.tutorialData.stage == 6 && GlobalSingleton<GameCore>.current.coins >= coinPrice)
+			if(GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY && GlobalSingleton<GameCore>.current.coins >= coinPrice)
 			{
 				StartCoroutine(StartBlinkingYesButton());
 			}
@@ -106,7 +106,7 @@ namespace ObvaLin
 
 			// Toggles hover and normal sprites every 0.2 s until the stage leaves 6. The null
 			// checks stop the loop once the button is destroyed with the popup.
-			while(GlobalSingleton<GameCore>.current.tutorialData.stage < 2 || GlobalSingleton<GameCore>.current.tutorialData.stage == 6)
+			while(GlobalSingleton<GameCore>.current.tutorialData.stage < Tutorial.TUTORIAL_INTRO_MINI || GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY)
 			{
 				if(yesButton == null)
 				    yield break;
@@ -147,7 +147,7 @@ namespace ObvaLin
 			}
 
 			// The tutorial advances only after payment succeeded, and before Unlock runs.
-			if(GlobalSingleton<GameCore>.current.tutorialData.stage == 6)
+			if(GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY)
 			{
 				MainGame.current.tutorial.NextStep();
 			}
