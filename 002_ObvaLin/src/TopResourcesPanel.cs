@@ -34,30 +34,30 @@ namespace ObvaLin
             while (GlobalSingleton<GameCore>.current.tutorialData.subStage != 4)
                 yield return null;
 
-            var hat1 = GameData.Tables.GetHatByName("PanamaMan");
-            var hat2 = GameData.Tables.GetHatByName("PanamaWoman");
+            var hatMan = GameData.Tables.GetHatByName("PanamaMan");
+            var hatWoman = GameData.Tables.GetHatByName("PanamaWoman");
 
             // A particle is added only to resources that either hat costs more than zero of.
-            if (Mathf.Max(hat1.shellsCost, hat2.shellsCost) > 0)
+            if (Mathf.Max(hatMan.shellsCost, hatWoman.shellsCost) > 0)
             {
                 GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
                 // Parented to the counter label and placed at the prefab's own local offset.
                 particle.transform.parent = shellCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
-            if (Mathf.Max(hat1.starsCost, hat2.starsCost) > 0)
+            if (Mathf.Max(hatMan.starsCost, hatWoman.starsCost) > 0)
             {
                 GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
                 particle.transform.parent = starCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
-            if (Mathf.Max(hat1.turtleCost, hat2.turtleCost) > 0)
+            if (Mathf.Max(hatMan.turtleCost, hatWoman.turtleCost) > 0)
             {
                 GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
                 particle.transform.parent = turtleCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
-            if (Mathf.Max(hat1.amberCost, hat2.amberCost) > 0)
+            if (Mathf.Max(hatMan.amberCost, hatWoman.amberCost) > 0)
             {
                 GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
                 particle.transform.parent = amberCount.transform;
