@@ -187,9 +187,9 @@ namespace ObvaLin
 			List<KeyValuePair<string, StickerEventCallback>> forRemove = new List<KeyValuePair<string, StickerEventCallback>>();
 			foreach(KeyValuePair<string, StickerEventCallback> pair in stickersEvents)
 			{
-				object obj = pair.Value.Target;
+				object target = pair.Value.Target;
 
-				if((obj != null) && (obj is UnityEngine.Object) && !((UnityEngine.Object)obj))
+				if((target != null) && (target is UnityEngine.Object) && !((UnityEngine.Object)target))
 				{
 					forRemove.Add(pair);
 					continue;
