@@ -187,7 +187,7 @@ namespace ObvaLin
 			{
 				b.Preload();
 			}
-			if(GlobalSingleton<GameCore>.current.tutorialData.stage==2)
+			if(GlobalSingleton<GameCore>.current.tutorialData.stage==Tutorial.TUTORIAL_INTRO_MINI)
 			{
 				tutorial.ShowAnnaIfNeeded();
 			}
@@ -553,15 +553,15 @@ namespace ObvaLin
 								Int32 gameCoreItemCount = GlobalSingleton<GameCore>.current.GetTotalItems();
 								if(gameCoreItemCount == 1)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.SetStage(4);	
+									GlobalSingleton<GameCore>.current.tutorialData.SetStage(Tutorial.TUTORIAL_LOTS_STORY);	
 								}
 								else if(gameCoreItemCount == 5)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.SetStage(5);	
+									GlobalSingleton<GameCore>.current.tutorialData.SetStage(Tutorial.TUTORIAL_PEARL);	
 								}
 								else if(gameCoreItemCount == Tables.zones[1].ideasRequired && !GlobalSingleton<GameCore>.current.tutorialData.categoryPassed)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.AddStageFirst(6);	
+									GlobalSingleton<GameCore>.current.tutorialData.AddStageFirst(Tutorial.TUTORIAL_NEW_CATEGORY);	
 								}
 							}
 						}

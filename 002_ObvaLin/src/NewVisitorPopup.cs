@@ -60,7 +60,7 @@ namespace ObvaLin
 
             // In tutorial stage 9 an arrow and a blinking hat button point the player to the hat
             // popup.
-            if (GlobalSingleton<GameCore>.current.tutorialData.stage == 9)
+            if (GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
             {
                 AnimationRightLeftMove movingRightArrow = Instantiate(MainGame.current.tutorial.movingArrowRightPrototype) as AnimationRightLeftMove;
                 movingRightArrow.transform.parent = tutorialArrowSpot.transform;
@@ -74,7 +74,7 @@ namespace ObvaLin
         public IEnumerator StartHatButtonBlink()
         {
             // Blinks every 0.2 s until the tutorial leaves stage 9.
-            while (GlobalSingleton<GameCore>.current.tutorialData.stage == 9)
+            while (GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
             {
                 hatButton.GetComponent<PPSprite>().Play(hatButton.HoverState);
                 yield return new WaitForSeconds(0.2f);
