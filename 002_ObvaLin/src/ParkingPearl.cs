@@ -103,7 +103,7 @@ namespace ObvaLin
           // The reward of 3 pearls is paid only when CollectFriend reports a new collection.
           if (GlobalSingleton<GameCore>.current.socialData.CollectFriend(friendMedia, friendId))
           {
-            GlobalSingleton<GameCore>.current.GatherPearls(3, "social", "friend");
+            GlobalSingleton<GameCore>.current.GatherPearls(GameData.Tables.PearlsPerFriend, "social", "friend");
           }
           Destroy(gameObject);
           yield break;
