@@ -111,7 +111,7 @@ namespace ObvaLin {
 
         public void GeneralCleanTap(PPButtonBase b)
         {
-            ShineLeftPopup.Create((float)20);
+            ShineLeftPopup.Create(20f);
         }
 
         public void OnCoinsChanged(Core.GameCore core)
