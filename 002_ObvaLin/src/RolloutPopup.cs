@@ -50,10 +50,10 @@ namespace ObvaLin
 			}
 
 			// Full visible height. For example, an orthographic size of 480 gives 960.
-			float orthographicSize = 2 * camera.orthographicSize;
-			float width = Mathf.Round(camera.aspect * orthographicSize);
+			float height = 2 * camera.orthographicSize;
+			float width = Mathf.Round(camera.aspect * height);
 		
-			this.bottom.localPosition = new Vector3(0, Mathf.Floor(-0.5f * orthographicSize), -6);
+			this.bottom.localPosition = new Vector3(0, Mathf.Floor(-0.5f * height), -6);
 			this.bottom.GetComponent<TouchLayerArea>().RefreshLayer();
 
 			float factor = 1;
@@ -62,11 +62,11 @@ namespace ObvaLin
 			{
 				factor = width / 640;
 				width = 640;
-				orthographicSize = Mathf.Round(orthographicSize / factor);
+				height = Mathf.Round(height / factor);
 			}
 
-			this.backgroundArea.backgroundSize = new Vector2(width, 1.05f * orthographicSize);
-			this.backgroundArea.transform.localPosition = new Vector2(0, -0.05f * orthographicSize);
+			this.backgroundArea.backgroundSize = new Vector2(width, 1.05f * height);
+			this.backgroundArea.transform.localPosition = new Vector2(0, -0.05f * height);
 
 			// Crops the top sprite equally on both sides so it matches the width. For example, a
 			// 1000-wide sprite at width 640 loses 180 on each side.
@@ -74,7 +74,7 @@ namespace ObvaLin
 			this.top.crop = new RectOffset((int)clipRectOffset, (int)clipRectOffset, 0, 0);
 			this.top.UpdateCrop();
 
-			this.top.transform.localPosition = new Vector3(0, Mathf.Floor(0.5f * orthographicSize), -1);
+			this.top.transform.localPosition = new Vector3(0, Mathf.Floor(0.5f * height), -1);
 
 			this.OnConfigureContent();
 

@@ -198,26 +198,26 @@ namespace ObvaLin
 
             // Clamps the visible width to 640..768 and rescales the height to match; e.g. width
             // 600 gives shrink 0.9375 and height is divided by it.
-            float ortoSize = 2 * camera.orthographicSize;
-            float width = Mathf.Round(camera.aspect * ortoSize);
+            float height = 2 * camera.orthographicSize;
+            float width = Mathf.Round(camera.aspect * height);
             float shrink = 1f;
             if (width < 640)
             {
                 shrink = width / 640;
                 width = 640;
-                ortoSize = Mathf.Round(ortoSize / shrink);
+                height = Mathf.Round(height / shrink);
             }
             else if (width > 768)
             {
                 shrink = width / 768;
                 width = 768;
-                ortoSize = Mathf.Round(ortoSize / shrink);
+                height = Mathf.Round(height / shrink);
             }
             // Crops equal margins on both sides so the top bar sprite fits the clamped width.
             int ofs = Mathf.FloorToInt(0.5f * (top.GetSpriteArea().width - width));
             top.crop = new RectOffset(ofs, ofs, 0, 0);
             top.UpdateCrop();
-            top.transform.localPosition = new Vector3(0, Mathf.Floor(0.5f * ortoSize), -1f);
+            top.transform.localPosition = new Vector3(0, Mathf.Floor(0.5f * height), -1f);
             
             top.opacity = 0;
             PPOpacityController controller = top.GetComponent<PPOpacityController>();
