@@ -35,10 +35,10 @@ namespace ObvaLin
 			// back to Camera.main.
 			Camera camera = null;
 			Camera[] allCameras = Camera.allCameras;
-			int value = 1 << this.gameObject.layer;
+			int layerMask = 1 << this.gameObject.layer;
 			for (int i = 0; i < allCameras.Length; i++)
 			{
-				if ((allCameras[i].cullingMask & value) != 0)
+				if ((allCameras[i].cullingMask & layerMask) != 0)
 				{
 					camera = allCameras[i];
 				}
