@@ -186,11 +186,11 @@ namespace ObvaLin
                 {
                     Destroy(_car);
                 }
-                GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + newCarName));
-                gameObject.transform.parent = carSpot;
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = Vector3.one;
-                _car = gameObject;
+                GameObject car = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + newCarName));
+                car.transform.parent = carSpot;
+                car.transform.localPosition = Vector3.zero;
+                car.transform.localScale = Vector3.one;
+                _car = car;
                 return;
             }
 
@@ -306,13 +306,13 @@ namespace ObvaLin
                 _animation = null;
                 yield break;
             }
-            GameObject gameObject;
-            old = gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + prefabName));
-            _car = gameObject;
-            gameObject.transform.parent = carSpot;
-            gameObject.transform.localPosition = Vector3.zero;
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.GetComponentsInChildren(_utilitySprites);
+            GameObject car;
+            old = car = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + prefabName));
+            _car = car;
+            car.transform.parent = carSpot;
+            car.transform.localPosition = Vector3.zero;
+            car.transform.localScale = Vector3.one;
+            car.GetComponentsInChildren(_utilitySprites);
             for (int i = _utilitySprites.Count - 1; i >= 0; --i)
             {
                 PPSprite sprite = _utilitySprites[i];
