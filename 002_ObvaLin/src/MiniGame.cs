@@ -323,31 +323,31 @@ namespace ObvaLin
 				{
 					for (int y = 0; y < fieldCells.GetLength(1); y++)
 					{
-						bool isOk = false;
+						bool doesNotFit = false;
 						for (int width = 0; width < pattern.GetLength(0); width++)
 						{
 							for (int height = 0; height < pattern.GetLength(1); height++)
 							{
-								// isOk is true when the anchor is rejected, either because the
+								// doesNotFit is true when the anchor is rejected, either because the
 								// pattern would leave the grid or because a filled pattern cell
 								// hits an occupied field cell.
 								if (fieldCells.GetLength(0) <= x + width || fieldCells.GetLength(1) <= y + height)
 								{
-									isOk = true;
+									doesNotFit = true;
 									break;
 								}
 								if (fieldCells[x + width, y + height].isEmpty == false && pattern[width, height] != 0)
 								{
-									isOk = true;
+									doesNotFit = true;
 									break;
 								}
 							}
-							if (isOk == true)
+							if (doesNotFit == true)
 							{
 								break;
 							}
 						}
-						if (isOk == true)
+						if (doesNotFit == true)
 						{
 							continue;
 						}
