@@ -273,9 +273,9 @@ namespace ObvaLin
 			
 			for(int	i=0;i < patternsNumber;i++)
 			{
-				var	r=GetRandomRarirty();
+				var	rarity=GetRandomRarirty();
 				
-				switch(r)
+				switch(rarity)
 				{
 				// A rarity with no lots falls back to the next more common list. Picked lots are
 				// removed, so one round never repeats a lot.
@@ -499,21 +499,21 @@ namespace ObvaLin
 				}
 			}
 			
-			var	i=new ItemAtField();
+			var	newItem=new ItemAtField();
 			
-			i.type=type;
-			i.title=title;
-			i.notOpenedCount = 1;
+			newItem.type=type;
+			newItem.title=title;
+			newItem.notOpenedCount = 1;
 			
 			Int32	zoneIndex,lotIndex;
 			
 			if(Tables.GetPatternIndex(type,out zoneIndex, out lotIndex))
 			{
-				i.zoneIndex=zoneIndex;
-				i.lotIndex=lotIndex;
+				newItem.zoneIndex=zoneIndex;
+				newItem.lotIndex=lotIndex;
 			}
 			
-			itemsAtField.Add(i);
+			itemsAtField.Add(newItem);
 		}
 		
 		/// <summary>
