@@ -29,10 +29,10 @@ namespace ObvaLin
             _ideasCount = ideasCount;
             _transform = transform;
 
-            MainGame _mainGame = MainGame.current;
+            MainGame mainGame = MainGame.current;
             // This is the offset for Position, a half-view width plus 300. For example, size 384
             // and aspect 1.5 give 876.
-            _controlOffset = _mainGame.worldCamera.orthographicSize * _mainGame.worldCamera.aspect + 300;
+            _controlOffset = mainGame.worldCamera.orthographicSize * mainGame.worldCamera.aspect + 300;
             OnCarLevelChange(GlobalSingleton<GameCore>.current);
 
             // This subscribes on every Configure call; the event holds each listener once, so a
@@ -46,10 +46,10 @@ namespace ObvaLin
             levelText.text = Localization.GetMessage("Main.ShortLevel") + " " + core.carLevel;
 
             var isCarUpgraded = Tables.GetBestCar(_ideasCount).level <= currentCar.level;
-            var ic = GetClosestIdeasCount(_ideasCount);
+            var closestIdeasCount = GetClosestIdeasCount(_ideasCount);
             // The plain count shows only when no car needs more ideas and the current car is the
             // best one reached.
-            if (ic == 0 && isCarUpgraded)
+            if (closestIdeasCount == 0 && isCarUpgraded)
             {
                 countText.text = _ideasCount.ToString();
             }
