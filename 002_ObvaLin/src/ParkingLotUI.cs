@@ -175,9 +175,9 @@ namespace ObvaLin
       if (_anna.bubble.opacity < 1)
         return;
 
-      var obj = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.addMoneyParticle) as GameObject;
-      obj.transform.parent = SingletonBehaviour<MainGame>.current.coinsObject.transform;
-      obj.transform.localPosition = SingletonBehaviour<MainGame>.current
+      var particle = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.addMoneyParticle) as GameObject;
+      particle.transform.parent = SingletonBehaviour<MainGame>.current.coinsObject.transform;
+      particle.transform.localPosition = SingletonBehaviour<MainGame>.current
         .tutorial.addMoneyParticle.transform.localPosition;
       // The reward is looked up again from the current car level, not from the amount shown in the
       // text.
