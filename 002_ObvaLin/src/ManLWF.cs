@@ -58,8 +58,7 @@ namespace ObvaLin
 				if (_prototype)
 					return _prototype;
 
-				var r = Resources.Load<GameObject>("ManLwf");
-				return _prototype = r;
+				return _prototype = Resources.Load<GameObject>("ManLwf");
 			}
 		}
 

@@ -17,8 +17,7 @@ namespace ObvaLin
         {
             if (_ps && !_ps.IsAlive())
             {
-                var obj = go ? go : gameObject;
-                Destroy(obj);
+                Destroy(go ? go : gameObject);
             }
         }
     }
