@@ -187,7 +187,7 @@ namespace ObvaLin
 			{
 				b.Preload();
 			}
-			if(GlobalSingleton<GameCore>.current.tutorialData.stage==2)
+			if(GlobalSingleton<GameCore>.current.tutorialData.stage==Tutorial.TUTORIAL_INTRO_MINI)
 			{
 				tutorial.ShowAnnaIfNeeded();
 			}
@@ -273,9 +273,9 @@ namespace ObvaLin
 			
 			for(int	i=0;i < patternsNumber;i++)
 			{
-				var	r=GetRandomRarirty();
+				var	rarity=GetRandomRarirty();
 				
-				switch(r)
+				switch(rarity)
 				{
 				// A rarity with no lots falls back to the next more common list. Picked lots are
 				// removed, so one round never repeats a lot.
@@ -323,31 +323,31 @@ namespace ObvaLin
 				{
 					for (int y = 0; y < fieldCells.GetLength(1); y++)
 					{
-						bool isOk = false;
+						bool doesNotFit = false;
 						for (int width = 0; width < pattern.GetLength(0); width++)
 						{
 							for (int height = 0; height < pattern.GetLength(1); height++)
 							{
-								// isOk is true when the anchor is rejected, either because the
+								// doesNotFit is true when the anchor is rejected, either because the
 								// pattern would leave the grid or because a filled pattern cell
 								// hits an occupied field cell.
 								if (fieldCells.GetLength(0) <= x + width || fieldCells.GetLength(1) <= y + height)
 								{
-									isOk = true;
+									doesNotFit = true;
 									break;
 								}
 								if (fieldCells[x + width, y + height].isEmpty == false && pattern[width, height] != 0)
 								{
-									isOk = true;
+									doesNotFit = true;
 									break;
 								}
 							}
-							if (isOk == true)
+							if (doesNotFit == true)
 							{
 								break;
 							}
 						}
-						if (isOk == true)
+						if (doesNotFit == true)
 						{
 							continue;
 						}
@@ -499,21 +499,21 @@ namespace ObvaLin
 				}
 			}
 			
-			var	i=new ItemAtField();
+			var	newItem=new ItemAtField();
 			
-			i.type=type;
-			i.title=title;
-			i.notOpenedCount = 1;
+			newItem.type=type;
+			newItem.title=title;
+			newItem.notOpenedCount = 1;
 			
 			Int32	zoneIndex,lotIndex;
 			
 			if(Tables.GetPatternIndex(type,out zoneIndex, out lotIndex))
 			{
-				i.zoneIndex=zoneIndex;
-				i.lotIndex=lotIndex;
+				newItem.zoneIndex=zoneIndex;
+				newItem.lotIndex=lotIndex;
 			}
 			
-			itemsAtField.Add(i);
+			itemsAtField.Add(newItem);
 		}
 		
 		/// <summary>
@@ -553,15 +553,15 @@ namespace ObvaLin
 								Int32 gameCoreItemCount = GlobalSingleton<GameCore>.current.GetTotalItems();
 								if(gameCoreItemCount == 1)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.SetStage(4);	
+									GlobalSingleton<GameCore>.current.tutorialData.SetStage(Tutorial.TUTORIAL_LOTS_STORY);	
 								}
 								else if(gameCoreItemCount == 5)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.SetStage(5);	
+									GlobalSingleton<GameCore>.current.tutorialData.SetStage(Tutorial.TUTORIAL_PEARL);	
 								}
 								else if(gameCoreItemCount == Tables.zones[1].ideasRequired && !GlobalSingleton<GameCore>.current.tutorialData.categoryPassed)
 								{
-									GlobalSingleton<GameCore>.current.tutorialData.AddStageFirst(6);	
+									GlobalSingleton<GameCore>.current.tutorialData.AddStageFirst(Tutorial.TUTORIAL_NEW_CATEGORY);	
 								}
 							}
 						}
