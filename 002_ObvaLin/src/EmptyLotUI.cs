@@ -18,8 +18,8 @@ namespace ObvaLin
         /// </summary>
         private void Awake()
         {
-            ManIslandBase componentInChildren = this.GetComponentInChildren<ManIslandBase>();
-            PPButtonBase buttonBase = componentInChildren.SpawnMan(new ManSpawnDelegate(new SingleManSpawnHelper("ManBuilder").Create), null, null).GetComponent<PPButtonBase>();
+            ManIslandBase island = this.GetComponentInChildren<ManIslandBase>();
+            PPButtonBase buttonBase = island.SpawnMan(new ManSpawnDelegate(new SingleManSpawnHelper("ManBuilder").Create), null, null).GetComponent<PPButtonBase>();
             if ((bool)buttonBase)
                 buttonBase.Tap = this.OnArchitectTap;
         }
@@ -38,8 +38,8 @@ namespace ObvaLin
             MainGame.current.scroller.CurrentLotIndexChanged.AddListener(this.OnCurrentLotIndexChanged);
             // The empty lot sits after every built lot and the special areas, so its index is
             // lots.Count + SpecialAreasStartCount + 1.
-            bool flag = MainGame.current.scroller.IsVisible(GameCore.current.lots.Count + MainGame.SpecialAreasStartCount + 1);
-            if (flag && this._bubbleCoroutine == null)
+            bool isVisible = MainGame.current.scroller.IsVisible(GameCore.current.lots.Count + MainGame.SpecialAreasStartCount + 1);
+            if (isVisible && this._bubbleCoroutine == null)
             {
                 this._bubbleCoroutine = this.ShowWhatToBuildBubble();
                 this.StartCoroutine(this._bubbleCoroutine);
@@ -50,8 +50,8 @@ namespace ObvaLin
 
         private void OnCurrentLotIndexChanged(MainGameScroller scroller)
         {
-            bool flag = scroller.IsVisible(GameCore.current.lots.Count + MainGame.SpecialAreasStartCount + 1);
-            if (flag && this._bubbleCoroutine == null)
+            bool isVisible = scroller.IsVisible(GameCore.current.lots.Count + MainGame.SpecialAreasStartCount + 1);
+            if (isVisible && this._bubbleCoroutine == null)
             {
                 this._bubbleCoroutine = this.ShowWhatToBuildBubble();
                 this.StartCoroutine(this._bubbleCoroutine);
@@ -59,7 +59,7 @@ namespace ObvaLin
             else
             {
                 // Stops the hint loop only when the lot leaves view while the loop is running.
-                if (flag || this._bubbleCoroutine == null)
+                if (isVisible || this._bubbleCoroutine == null)
                     return;
                 this.StopCoroutine(this._bubbleCoroutine);
                 this._bubbleCoroutine = (IEnumerator)null;
