@@ -19,17 +19,17 @@ namespace ObvaLin
         private void Awake()
         {
             ManIslandBase island = this.GetComponentInChildren<ManIslandBase>();
-            PPButtonBase buttonBase = island.SpawnMan(new ManSpawnDelegate(new SingleManSpawnHelper("ManBuilder").Create), null, null).GetComponent<PPButtonBase>();
-            if ((bool)buttonBase)
+            PPButtonBase buttonBase = island.SpawnMan(new SingleManSpawnHelper("ManBuilder").Create, null, null).GetComponent<PPButtonBase>();
+            if (buttonBase)
                 buttonBase.Tap = this.OnArchitectTap;
         }
 
         public void LoadOverlay(LotAreaUI area)
         {
             this.lotArea = area;
-            if ((bool)this._overlay)
+            if (this._overlay)
                 return;
-            this._overlay = (LotUIEndOverlay)Instantiate((UnityEngine.Object)this.overlayPrototype);
+            this._overlay = (LotUIEndOverlay)Instantiate(this.overlayPrototype);
             this._overlay.Configure(this);
         }
 
@@ -62,42 +62,42 @@ namespace ObvaLin
                 if (isVisible || this._bubbleCoroutine == null)
                     return;
                 this.StopCoroutine(this._bubbleCoroutine);
-                this._bubbleCoroutine = (IEnumerator)null;
+                this._bubbleCoroutine = null;
             }
         }
 
         private IEnumerator ShowWhatToBuildBubble()
         {
             // Waits until a bubble left by a stopped loop is cleared before showing a new one.
-            while ((UnityEngine.Object)this._bubble != (UnityEngine.Object)null)
-                yield return (object)null;
+            while (this._bubble != null)
+                yield return null;
             ManIslandArchitect island = this.gameObject.GetComponentInChildren<ManIslandArchitect>();
-            ManBase architect = (bool)(UnityEngine.Object)island ? island.man : (ManBase)null;
-            yield return (object)new WaitForSeconds(1f);
-            while ((bool)(UnityEngine.Object)this.gameObject && (bool)(UnityEngine.Object)architect)
+            ManBase architect = island ? island.man : null;
+            yield return new WaitForSeconds(1f);
+            while (this.gameObject && architect)
             {
                 architect.SetBubblePosition(ManIslandStand.BubblePosition, false);
                 this._bubble = architect.CreateBubble(island.GetBubbleConfig());
                 // Range(3, 3) always returns 3.
-                yield return (object)this.StartCoroutine(architect.ShowBubble(this._bubble, UnityEngine.Random.Range(3, 3)));
-                if ((bool)(UnityEngine.Object)this.gameObject && (bool)(UnityEngine.Object)architect)
+                yield return this.StartCoroutine(architect.ShowBubble(this._bubble, UnityEngine.Random.Range(3, 3)));
+                if (this.gameObject && architect)
                 {
-                    this._bubble = (ManBubble)null;
+                    this._bubble = null;
                     // An 8-second pause between hints.
-                    yield return (object)new WaitForSeconds(8f);
+                    yield return new WaitForSeconds(8f);
                 }
             }
         }
 
         private void OnArchitectTap(PPButtonBase button)
         {
-            NewVisitorPopup newVisitorPopup = (NewVisitorPopup)Instantiate((UnityEngine.Object)MainGame.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20f), Quaternion.identity);
+            NewVisitorPopup newVisitorPopup = (NewVisitorPopup)Instantiate(MainGame.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20f), Quaternion.identity);
             newVisitorPopup.SetData(new ManInfo(Localization.GetMessage("Main.Man.Ted.Name"), Localization.GetMessage("Main.Man.Ted.Profession"), new string[2]
             {
         Localization.GetMessage("Main.Man.Ted.Hobby.1"),
         Localization.GetMessage("Main.Man.Ted.Hobby.2")
             }, "ManBuilder"));
-            newVisitorPopup.closeButton.Tap = new Action<PPButtonBase>(newVisitorPopup.Close);
+            newVisitorPopup.closeButton.Tap = newVisitorPopup.Close;
             newVisitorPopup.yourVisitorLabel.text = Localization.GetMessage("Main.YourEmployee");
             // The builder is a fixed figure, so renaming and hats are hidden on his card.
             newVisitorPopup.nameChangeButtonContainer.SetActive(false);
@@ -112,7 +112,7 @@ namespace ObvaLin
             if (this._bubbleCoroutine != null)
             {
                 this.StopCoroutine(this._bubbleCoroutine);
-                this._bubbleCoroutine = (IEnumerator)null;
+                this._bubbleCoroutine = null;
             }
             base.OnDestroy();
         }
