@@ -63,16 +63,16 @@ namespace ObvaLin
         /// </summary>
         private void SetGeneralCleanButtonState()
         {
-            bool flag = false;
+            bool anySleeping = false;
             for (int index = 0; index < GameCore.current.lots.Count; ++index)
             {
                 if (GameCore.current.lots[index].state == LotState.Sleeping)
                 {
-                    flag = true;
+                    anySleeping = true;
                     break;
                 }
             }
-            if (flag)
+            if (anySleeping)
             {
                 this.generalOpacityController.opacity = 1f;
                 this.generalCleanButton.enabled = true;
