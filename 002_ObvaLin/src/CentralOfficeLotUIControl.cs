@@ -86,29 +86,29 @@ namespace ObvaLin
 
         public IEnumerator StartBlinking()
         {
-            yield return (object)new WaitForSeconds(2f);
+            yield return new WaitForSeconds(2f);
             // Waits until the tutorial character is gone so the blinking does not run under her
             // dialogue.
-            while ((UnityEngine.Object)MainGame.current.tutorial.anna != (UnityEngine.Object)null)
-                yield return (object)null;
+            while (MainGame.current.tutorial.anna != null)
+                yield return null;
             // Blinks only during tutorial stages 1 and 6 and stops on its own once the stage moves
             // on.
-            while (ObvaLin.Core.GameCore.current.tutorialData.stage == 1 || ObvaLin.Core.GameCore.current.tutorialData.stage == 6)
+            while (GameCore.current.tutorialData.stage == 1 || GameCore.current.tutorialData.stage == 6)
             {
                 PPSpriteButton tutLoopButton = this.createButton;
                 // The button may be destroyed while the coroutine sleeps, so it is checked again
                 // after every wait.
-                if ((UnityEngine.Object)tutLoopButton == (UnityEngine.Object)null)
+                if (tutLoopButton == null)
                     yield break;
                 else
                     tutLoopButton.GetComponent<PPSprite>().Play(this.createButton.HoverState);
-                yield return (object)new WaitForSeconds(0.2f);
-                if ((UnityEngine.Object)this.createButton == (UnityEngine.Object)null)
+                yield return new WaitForSeconds(0.2f);
+                if (this.createButton == null)
                     yield break;
                 else
                     this.createButton.GetComponent<PPSprite>().Play(this.createButton.NormalState);
-                yield return (object)new WaitForSeconds(0.2f);
-                yield return (object)null;
+                yield return new WaitForSeconds(0.2f);
+                yield return null;
             }
         }
 
@@ -130,16 +130,16 @@ namespace ObvaLin
         private void OnCreateTap(PPButtonBase button)
         {
             // Logged only on the very first create, when no lot exists or is waiting to be built.
-            if (ObvaLin.Core.GameCore.current.lots.Count == 0 && GameCore.current.lotsWaitingToBuild.Count == 0)
+            if (GameCore.current.lots.Count == 0 && GameCore.current.lotsWaitingToBuild.Count == 0)
                 StatisticsManager.current.LogEvent("click_create");
             // Reuses an open zone popup so repeated taps do not stack copies.
-            if (!(bool)this._popup)
+            if (!this._popup)
             {
-                this._popup = (UnityEngine.Object)UnityEngine.Object.Instantiate((UnityEngine.Object)MainGame.current.zoneSelectPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
+                this._popup = UnityEngine.Object.Instantiate(MainGame.current.zoneSelectPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
                 MainGame.current.currentFullScreenPopup = (PopupBase)this._popup;
             }
             // Advances the tutorial only during stage 1 before substep 5.
-            if (ObvaLin.Core.GameCore.current.tutorialData.stage != 1 || ObvaLin.Core.GameCore.current.tutorialData.subStage >= 5)
+            if (GameCore.current.tutorialData.stage != 1 || GameCore.current.tutorialData.subStage >= 5)
                 return;
             MainGame.current.tutorial.NextStep();
         }
