@@ -23,13 +23,13 @@ namespace ObvaLin
         {
             // Both rates are per second through Time.deltaTime; e.g. alphaPerSec 2 finishes the
             // fade in half a second.
-            while ((UnityEngine.Object)this.gameObject != (UnityEngine.Object)null && (double)this.sprite.opacity > 0.0)
+            while (this.gameObject != null && this.sprite.opacity > 0f)
             {
                 this.sprite.opacity -= this.alphaPerSec * Time.deltaTime;
                 this._transform.Translate(0.0f, this.yPosPerSec * Time.deltaTime, 0.0f);
-                yield return (object)null;
+                yield return null;
             }
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
     }
 }
