@@ -13,7 +13,7 @@ namespace ObvaLin
 		/// </summary>
 		private void Awake()
 		{
-			ManIslandBase island = (ManIslandBase)GetComponentInChildren<ManIslandBase>();
+			ManIslandBase island = GetComponentInChildren<ManIslandBase>();
 			ManBase anna = island.SpawnMan(new SingleManSpawnHelper("GirlCyan").Create, opacityController, null);
 			PPButtonBase button = anna.GetComponent<PPButtonBase>();
 			if (button)
