@@ -38,10 +38,10 @@ namespace ObvaLin
             trans.localScale = Vector3.zero;
             // Grows 0.8 per second on each axis, so a scale of 1 takes 1.25 s; the final set
             // undoes the overshoot of the last frame.
-            while ((double)trans.localScale.x < (double)oldScale.x)
+            while (trans.localScale.x < oldScale.x)
             {
                 trans.localScale = new Vector3(trans.localScale.x + Time.deltaTime * 0.8f, trans.localScale.y + Time.deltaTime * 0.8f, trans.localScale.z + Time.deltaTime * 0.8f);
-                yield return (object)null;
+                yield return null;
             }
             trans.localScale = oldScale;
         }
@@ -72,7 +72,7 @@ namespace ObvaLin
                 newX = Mathf.Pow(1f - t, 2f) * p1.x + 2f * (1f - t) * t * p2.x + Mathf.Pow(t, 2f) * p3.x;
                 newY = Mathf.Pow(1f - t, 2f) * p1.y + 2f * (1f - t) * t * p2.y + Mathf.Pow(t, 2f) * p3.y;
                 trans.localPosition = new Vector3(initialLp.x + newX, initialLp.y + newY, trans.localPosition.z);
-                yield return (object)null;
+                yield return null;
             }
             yield break;
         }
@@ -80,17 +80,17 @@ namespace ObvaLin
         public IEnumerator Drop()
         {
             this.StartCoroutine(this.Scale());
-            yield return (object)this.StartCoroutine(this.Move());
+            yield return this.StartCoroutine(this.Move());
             this.StartCoroutine(this.StartBlinking());
         }
 
         public IEnumerator StartBlinking()
         {
-            yield return (object)new WaitForSeconds(this.secsWait);
+            yield return new WaitForSeconds(this.secsWait);
             float timePassed = 0.0f;
             // Each pulse fades to 0.2 and back to 1; timePassed grows in every inner loop, so
             // secsBlink counts the whole blinking time and not the number of pulses.
-            while ((double)timePassed < (double)this.secsBlink && !this._isGathered)
+            while (timePassed < this.secsBlink && !this._isGathered)
             {
                 this.sprite.opacity = 1f;
                 timePassed += Time.deltaTime;
@@ -98,28 +98,28 @@ namespace ObvaLin
                 {
                     this.sprite.opacity -= Time.deltaTime * this.pulseSpeed;
                     timePassed += Time.deltaTime;
-                    yield return (object)null;
+                    yield return null;
                 }
-                while ((double)this.sprite.opacity < 1.0 && !this._isGathered)
+                while (this.sprite.opacity < 1f && !this._isGathered)
                 {
                     this.sprite.opacity += Time.deltaTime * this.pulseSpeed;
                     timePassed += Time.deltaTime;
-                    yield return (object)null;
+                    yield return null;
                 }
-                yield return (object)null;
+                yield return null;
             }
             // A pearl that was tapped is owned by Gather, which destroys it; this fade-out only
             // removes pearls that were never tapped.
             if (!this._isGathered)
             {
-                while ((double)this.sprite.opacity > 0.0)
+                while (this.sprite.opacity > 0f)
                 {
                     this.sprite.opacity -= Time.deltaTime * 1.5f;
                     timePassed += Time.deltaTime;
-                    yield return (object)null;
+                    yield return null;
                 }
                 if (!this._isGathered)
-                    UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+                    UnityEngine.Object.Destroy(this.gameObject);
             }
         }
 
@@ -134,7 +134,7 @@ namespace ObvaLin
 
         public IEnumerator Gather()
         {
-            GameObject particle = UnityEngine.Object.Instantiate((UnityEngine.Object)this.gatherParticle) as GameObject;
+            GameObject particle = UnityEngine.Object.Instantiate(this.gatherParticle) as GameObject;
             // Placed as a child first to take the pearl's position, then moved to the parent so it
             // stays behind when the pearl flies off.
             particle.transform.parent = this.transform;
@@ -147,42 +147,42 @@ namespace ObvaLin
             // bends the path back.
             Vector2 newSpeed = new Vector2(60f, 120f);
             Vector2 acceleration = this.flySpeed;
-            if ((double)this.targetTranslateTo.position.x > (double)flyPearlTransform.position.x)
+            if (this.targetTranslateTo.position.x > flyPearlTransform.position.x)
             {
                 acceleration.x = -acceleration.x;
                 newSpeed = new Vector2(-60f, 120f);
             }
             float newX = flyPearlTransform.position.x;
             float newY = flyPearlTransform.position.y;
-            while ((bool)(UnityEngine.Object)this.gameObject)
+            while (this.gameObject)
             {
                 newX = flyPearlTransform.position.x + Time.deltaTime * newSpeed.x;
                 newY = flyPearlTransform.position.y + Time.deltaTime * newSpeed.y;
                 flyPearlTransform.position = new Vector3(newX, newY, flyPearlTransform.position.z);
                 // Once the pearl crosses the target's x, the sideways acceleration flips and grows
                 // fivefold so it turns back hard.
-                if ((double)this.targetTranslateTo.position.x > (double)flyPearlTransform.position.x && (double)acceleration.x < 0.0)
+                if (this.targetTranslateTo.position.x > flyPearlTransform.position.x && acceleration.x < 0f)
                     acceleration.x = -acceleration.x * 5f;
-                else if ((double)this.targetTranslateTo.position.x < (double)flyPearlTransform.position.x && (double)acceleration.x > 0.0)
+                else if (this.targetTranslateTo.position.x < flyPearlTransform.position.x && acceleration.x > 0f)
                     acceleration.x = -acceleration.x * 5f;
                 newSpeed.x += acceleration.x * Time.deltaTime;
                 newSpeed.y += acceleration.y * Time.deltaTime;
                 // Hands over to a straight-line move once the pearl is falling toward the target
                 // from above and moving toward it sideways.
-                if ((double)newSpeed.x > 0.0 && (double)this.targetTranslateTo.position.x > (double)flyPearlTransform.position.x && ((double)newSpeed.y < 0.0 && (double)this.targetTranslateTo.position.y < (double)flyPearlTransform.position.y) || (double)newSpeed.x < 0.0 && (double)this.targetTranslateTo.position.x < (double)flyPearlTransform.position.x && ((double)newSpeed.y < 0.0 && (double)this.targetTranslateTo.position.y < (double)flyPearlTransform.position.y))
+                if (newSpeed.x > 0f && this.targetTranslateTo.position.x > flyPearlTransform.position.x && (newSpeed.y < 0f && this.targetTranslateTo.position.y < flyPearlTransform.position.y) || newSpeed.x < 0f && this.targetTranslateTo.position.x < flyPearlTransform.position.x && (newSpeed.y < 0f && this.targetTranslateTo.position.y < flyPearlTransform.position.y))
                 {
                     AnimationTranslateTo animation = this.gameObject.AddComponent<AnimationTranslateTo>();
                     animation.target = this.targetTranslateTo.position;
                     animation.speed = 600f;
-                    yield return (object)this.StartCoroutine(animation.Animate());
+                    yield return this.StartCoroutine(animation.Animate());
                     // The pearl is awarded only after it reaches the counter.
-                    ObvaLin.Core.GameCore.current.GatherPearls(1, "maingame", "drop");
-                    UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+                    GameCore.current.GatherPearls(1, "maingame", "drop");
+                    UnityEngine.Object.Destroy(this.gameObject);
                     yield break;
                 }
-                yield return (object)null;
+                yield return null;
             }
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
     }
 }
