@@ -110,7 +110,7 @@ namespace ObvaLin.Core
             _friendsCollected.Clear();
             _media.Clear();
 
-            JArray friends = ((JValue)data).Array( "friends" );
+            JArray friends = data.Array( "friends" );
             if( friends != null )
             {
                 if( _friends.Capacity < friends.Count ) _friends.Capacity = friends.Count;
@@ -118,8 +118,8 @@ namespace ObvaLin.Core
                 {
                     JObject f   = friends[i].Object();
                     if( f == null ) continue;
-                    string m    = ((JValue)f).String( "media" );
-                    string id   = ((JValue)f).String( "id" );
+                    string m    = f.String( "media" );
+                    string id   = f.String( "id" );
                     // Entries without a network or id cannot be keyed and are dropped.
                     if( string.IsNullOrEmpty( m ) || string.IsNullOrEmpty( id ) ) continue;
 
@@ -127,30 +127,30 @@ namespace ObvaLin.Core
                     {
                         media   = m,
                         id      = id,
-                        name    = ((JValue)f).String( "name" ) ?? string.Empty,
-                        nameGen = ((JValue)f).String( "nameGen" )
+                        name    = f.String( "name" ) ?? string.Empty,
+                        nameGen = f.String( "nameGen" )
                     };
                     r.report.FromJson( f );
                     _friends.Add( r );
                 }
             }
 
-            friends = ((JValue)data).Array( "friendsCollected" );
+            friends = data.Array( "friendsCollected" );
             if( friends != null )
             {
                 for( int i=0; i<friends.Count; ++i )
                 {
                     JObject f   = friends[i].Object();
                     if( f == null ) continue;
-                    string m    = ((JValue)f).String( "media" );
-                    string id   = ((JValue)f).String( "id" );
+                    string m    = f.String( "media" );
+                    string id   = f.String( "id" );
                     if( string.IsNullOrEmpty( m ) || string.IsNullOrEmpty( id ) ) continue;
 
                     _friendsCollected.Add( new SocialFriendKey(m, id ) );
                 }
             }
 
-            JObject media = ((JValue)data).Object( "media" );
+            JObject media = data.Object( "media" );
             if( media != null )
             {
                 foreach( KeyValuePair<string, JValue> kv in media )
@@ -162,7 +162,7 @@ namespace ObvaLin.Core
                 }
             }
 
-            mainRewardCollected = ((JValue)data).Bool( "mainRewardCollected" );
+            mainRewardCollected = data.Bool( "mainRewardCollected" );
         }
 
         public void ToJson( JObject data )
