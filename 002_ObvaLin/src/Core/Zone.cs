@@ -131,21 +131,21 @@ public class Zone
             Map = new System.Collections.Generic.Dictionary<string, System.Action<JsonReader, string, Zone>>();
             // The zone is stored by name and resolved to its table index on load; an unknown name
             // yields -1.
-            Map.Add("name", (reader, name, lot) => {
-                lot.index = Tables.GetZoneIndex((string)reader.Value);
+            Map.Add("name", (reader, name, zone) => {
+                zone.index = Tables.GetZoneIndex((string)reader.Value);
             });
-            Map.Add("successCount", (reader, name, lot) => {
+            Map.Add("successCount", (reader, name, zone) => {
                 // Negative counts in the file are read as 0.
-                lot.successCount = Mathf.Max(0, (int)reader.Value);
+                zone.successCount = Mathf.Max(0, (int)reader.Value);
             });
         }
-        public static void Write(JsonWriter writer, Zone lot)
+        public static void Write(JsonWriter writer, Zone zone)
         {
             writer.WriteObjectStart();
             writer.WritePropertyName("name");
-            writer.Write(lot.name);
+            writer.Write(zone.name);
             writer.WritePropertyName("successCount");
-            writer.Write(lot.successCount);
+            writer.Write(zone.successCount);
             writer.WriteObjectEnd();
         }
     }
