@@ -28,13 +28,13 @@ namespace ObvaLin.Core
         /// <summary>
         /// Every 5 items unlock one level: 0-4 items give 0, 12 items give 2, 25 items give 5.
         /// </summary>
-        public int availableLevel { get { return this.itemCount / 5; } }
+        public int availableLevel { get { return this.itemCount / Tables.LotItemsPerLevel; } }
         public int level { get; private set; }
-        public int levelItems { get { return this.itemCount % 5; } }
+        public int levelItems { get { return this.itemCount % Tables.LotItemsPerLevel; } }
         /// <summary>
         /// At 25 items the lot is maxed; further Increment calls count toward medals instead.
         /// </summary>
-        public bool isMaxed { get { return (this.itemCount >= 25); } }
+        public bool isMaxed { get { return (this.itemCount >= Tables.MaxLotItems); } }
 
         public string name { get { return Tables.zones[this.zoneIndex].lots[this.lotIndex].lotName; } }
 
@@ -50,7 +50,7 @@ namespace ObvaLin.Core
                     var cpm = Tables.zones[this.zoneIndex].lots[this.lotIndex].levels[this.level].cpm + this._extraCpm;
                     // While general cleaning runs, the shown income is doubled, matching the
                     // doubled cleaning coins in Step.
-                    if(GameCore.current.generalCleaningTime > 0) return cpm*2f;
+                    if(GameCore.current.generalCleaningTime > 0) return cpm*Tables.GeneralCleaningCpmFactor;
                     return cpm;
                 }
                 return 0;
@@ -63,7 +63,7 @@ namespace ObvaLin.Core
         {
             // Each 10 medal items raise the medal by one, capped at Treasure: 0-9 is None, 27 is
             // Silver, 50 or more is Treasure.
-            get { return (MedalsType)( Mathf.Clamp( medalItemsCount, 0, 50 ) / 10); }
+            get { return (MedalsType)( Mathf.Clamp( medalItemsCount, 0, 50 ) / Tables.LotItemsPerMedal); }
         }
 
         public enum MedalsType
@@ -160,7 +160,7 @@ namespace ObvaLin.Core
 
         public void Increment()
         {
-            if( this.itemCount >= 25 ) ++this.medalItemsCount;
+            if( this.itemCount >= Tables.MaxLotItems ) ++this.medalItemsCount;
             else ++this.itemCount;
         }
 
@@ -326,7 +326,7 @@ namespace ObvaLin.Core
 
             // For example, with 1.5 coins per second, 10 cleaning seconds and 20 awake seconds
             // give 30 + 30 = 60 coins, plus any carried fraction.
-            float coinsToGive = this.coinsToGather + cleanTimeSec * this._cps * 2 + idleTime * this._cps;
+            float coinsToGive = this.coinsToGather + cleanTimeSec * this._cps * Tables.GeneralCleaningCpmFactor + idleTime * this._cps;
             int coins = Mathf.Max( 0, Mathf.FloorToInt( coinsToGive ) );
             this.coinsToGather = Mathf.Max( 0, coinsToGive - coins );
 
@@ -389,7 +389,7 @@ namespace ObvaLin.Core
                         }
                     }
                 },
-                { "itemCount", (reader, name, lot) => lot.itemCount = Mathf.Clamp( (int)reader.Value, 0, 25 ) },
+                { "itemCount", (reader, name, lot) => lot.itemCount = Mathf.Clamp( (int)reader.Value, 0, Tables.MaxLotItems ) },
                 { "level", (reader, name, lot) => lot.level = (int)reader.Value },
                 { "medalCount", (reader, name, lot) => lot.medalItemsCount = (int)reader.Value },
                 { "isBuilding", (reader, name, lot) => { if( (bool)reader.Value ) lot.state = LotState.Building;  } },
@@ -480,8 +480,8 @@ namespace ObvaLin.Core
         {
             Console.WriteLine( "DebugSetLevel" );
             // Levels run from 0 to 5, and items are set to exactly unlock the chosen level.
-            newLevel    = Mathf.Clamp( newLevel, 0, 5 );
-            itemCount   = newLevel * 5;
+            newLevel    = Mathf.Clamp( newLevel, 0, Tables.MaxLevel );
+            itemCount   = newLevel * Tables.LotItemsPerLevel;
             level       = newLevel;
         }
 
