@@ -53,14 +53,14 @@ namespace ObvaLin
 			control.Configure();
 			// At tutorial stage 0 the control is hidden and disabled; at stage 1, or at stage 6
 			// with enough coins to unlock zone 1, it blinks.
-			if (GameCore.current.tutorialData.stage == 0)
+			if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_INTRO)
 			{
 				control.enabled = false;
 				control.transform.localScale = Vector3.zero;
 			}
-		if (GameCore.current.tutorialData.stage == 1) {
+		if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_SWIPE_AND_BUILD) {
 			StartCoroutine (control.StartBlinking());
-		} else if(GameCore.current.tutorialData.stage == 6 && GameCore.current.coins >= Tables.zones[1].unlockPrice){
+		} else if(GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY && GameCore.current.coins >= Tables.zones[1].unlockPrice){
 			StartCoroutine (control.StartBlinking());
 		}
 		return control;

@@ -93,7 +93,7 @@ namespace ObvaLin
                 yield return null;
             // Blinks only during tutorial stages 1 and 6 and stops on its own once the stage moves
             // on.
-            while (GameCore.current.tutorialData.stage == 1 || GameCore.current.tutorialData.stage == 6)
+            while (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_SWIPE_AND_BUILD || GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_NEW_CATEGORY)
             {
                 PPSpriteButton tutLoopButton = this.createButton;
                 // The button may be destroyed while the coroutine sleeps, so it is checked again
@@ -139,7 +139,7 @@ namespace ObvaLin
                 MainGame.current.currentFullScreenPopup = (PopupBase)this._popup;
             }
             // Advances the tutorial only during stage 1 before substep 5.
-            if (GameCore.current.tutorialData.stage != 1 || GameCore.current.tutorialData.subStage >= 5)
+            if (GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_SWIPE_AND_BUILD || GameCore.current.tutorialData.subStage >= 5)
                 return;
             MainGame.current.tutorial.NextStep();
         }

@@ -341,17 +341,17 @@ namespace ObvaLin.Core
                 // stage is set directly.
                 if( SingletonBehaviour<MainGame>.current != null )
                 {
-                    core.tutorialData.AddStageFirst(8);
+                    core.tutorialData.AddStageFirst(Tutorial.TUTORIAL_CLEANING);
                 }
-                else core.tutorialData.SetStage(8);
+                else core.tutorialData.SetStage(Tutorial.TUTORIAL_CLEANING);
 
                 GameCore.current.tutorialData.cleaningPassed = true;
 
                 // Stage 99 is treated as no tutorial running; otherwise the cleaning tutorial
                 // waits until the current one ends.
-                if (SingletonBehaviour<MainGame>.current && core.tutorialData.stage == 99) {
+                if (SingletonBehaviour<MainGame>.current && core.tutorialData.stage == Tutorial.TUTORIAL_NONE) {
                     SingletonBehaviour<MainGame>.current.tutorial.ShowAnnaIfNeeded();
-                } else if (SingletonBehaviour<MainGame>.current  && core.tutorialData.stage != 99) {
+                } else if (SingletonBehaviour<MainGame>.current  && core.tutorialData.stage != Tutorial.TUTORIAL_NONE) {
                     SingletonBehaviour<MainGame>.current.StartCoroutine(SingletonBehaviour<MainGame>.current.tutorial.WaitTutorialEndAndStartCleaningTutotrial());
                 }
             }

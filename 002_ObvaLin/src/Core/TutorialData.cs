@@ -133,52 +133,52 @@ public class TutorialData
         backup = _state;
         switch (stage)
         {
-            case 0:
-                stage = 0;
+            case Tutorial.TUTORIAL_INTRO:
+                stage = Tutorial.TUTORIAL_INTRO;
                 subStage = 0;
                 break;
             // Stage 1 before sub-stage 5 restarts from stage 0. From sub-stage 5 on, it resumes at
             // stage 2.
-            case 1:
+            case Tutorial.TUTORIAL_SWIPE_AND_BUILD:
                 if (subStage < 5) {
-                    stage = 0;
+                    stage = Tutorial.TUTORIAL_INTRO;
                     subStage = 0;
                 } else {
-                    stage = 2;
+                    stage = Tutorial.TUTORIAL_INTRO_MINI;
                     subStage = 0;
                 }
                 break;
-            case 2:
+            case Tutorial.TUTORIAL_INTRO_MINI:
                 GlobalSingleton<GameCore>.current.tutorialData.subStage = 0;
                 break;
             // Stage 4 before sub-stage 2 restarts at sub-stage 0. Later it jumps to 99 only when
             // returnlotIndex is negative and at least one lot exists; otherwise it is saved
             // unchanged.
-            case 4:
+            case Tutorial.TUTORIAL_LOTS_STORY:
                 if (subStage < 2) {
                     subStage = 0;
                 } else if (MainGame.returnlotIndex < 0 && GlobalSingleton<GameCore>.current.lots.Count > 0) {
-                    stage = 99;
+                    stage = Tutorial.TUTORIAL_NONE;
                     subStage = 0;
                 }
                 break;
-            case 5:
+            case Tutorial.TUTORIAL_PEARL:
                 subStage = 0;
                 break;
-            case 7:
+            case Tutorial.TUTORIAL_UPGRADES:
                 upgradesPassed = true;
-                stage = 99;
+                stage = Tutorial.TUTORIAL_NONE;
                 subStage = 0;
                 break;
-            case 8:
+            case Tutorial.TUTORIAL_CLEANING:
                 cleaningPassed = true;
-                stage = 99;
+                stage = Tutorial.TUTORIAL_NONE;
                 subStage = 0;
                 break;
             // Stage 9 is always saved as 99. The hats step counts as passed only from sub-stage 4
             // on.
-            case 9:
-                stage = 99;
+            case Tutorial.TUTORIAL_HATS:
+                stage = Tutorial.TUTORIAL_NONE;
                 if (subStage >= 4) {
                     hatsPassed = true;
                 }
@@ -186,10 +186,10 @@ public class TutorialData
                 break;
             // From sub-stage 2 on, stage 6 is saved as passed and moves to 99. Earlier it restarts
             // at sub-stage 0.
-            case 6:
+            case Tutorial.TUTORIAL_NEW_CATEGORY:
                 if (subStage >= 2) {
                     categoryPassed = true;
-                    stage = 99;
+                    stage = Tutorial.TUTORIAL_NONE;
                     subStage = 0;
                 } else {
                     subStage = 0;
