@@ -209,8 +209,8 @@ public class TutorialData
     /// </summary>
     public void ToJson(JObject data)
     {
-        State _backup;
-        PreSave(out _backup);
+        State backup;
+        PreSave(out backup);
         
         data["stage"] = stage;
         data["subStage"] = subStage;
@@ -232,7 +232,7 @@ public class TutorialData
             data["storedSubStage"] = _storedSubStage;
         }
         
-        PostSave(ref _backup);
+        PostSave(ref backup);
     }
     
     public void Reset()
