@@ -24,7 +24,7 @@ namespace ObvaLin
 		{
 			GameCore core = GameCore.current;
 			int index = -1;
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < Tables.MaxZones; i++)
 				if (core.GetZone(i).isUnlocked && i != 5)
 					index = i;
 			_currentIndex = index;

@@ -65,7 +65,7 @@ namespace ObvaLin.Core {
             _lotsWaitingToBuild = new List<Lot>();
             lotsWaitingToBuild = _lotsWaitingToBuild.AsReadOnly();
 
-            _zones = new Zone[6];
+            _zones = new Zone[Tables.MaxZones];
             tutorialData = new TutorialData();
             socialData = new SocialData();
 		}
