@@ -416,13 +416,13 @@ namespace ObvaLin.Core {
 		public int GetTotalAchievedMedals() {
 
 			int count = 0;
-			const int maxLevel = 4;
+			const int maxMedal = 4;
 
 			for(int i = 0; i < _lots.Count; ++i)
-				count += Mathf.Min((int)_lots[i].medal, maxLevel);
+				count += Mathf.Min((int)_lots[i].medal, maxMedal);
 
 			for(int i = 0; i < _lotsWaitingToBuild.Count; ++i)
-				count += Mathf.Min((int)_lotsWaitingToBuild[i].medal, maxLevel);
+				count += Mathf.Min((int)_lotsWaitingToBuild[i].medal, maxMedal);
 
 			return count;
 		}
