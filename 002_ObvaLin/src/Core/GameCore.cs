@@ -645,10 +645,10 @@ namespace ObvaLin.Core {
 						return;
 					}
 					while(reader.Read() && reader.Token != JsonToken.ArrayEnd) {
-						var name2 = (string)reader.Value;
+						var hat = (string)reader.Value;
 						// Hat names that Tables does not know are dropped on load.
-						if(Tables.GetHatIndex(name2) < 0) continue;
-						core.hats.Add(name2);
+						if(Tables.GetHatIndex(hat) < 0) continue;
+						core.hats.Add(hat);
 					}
 				} },
                 { "tutorial", (reader, name, core) => {
