@@ -86,7 +86,7 @@ namespace ObvaLin {
 					// grants the 10 pearls.
 					if (!GlobalSingleton<GameCore>.current.socialData.mainRewardCollected) {
 						GlobalSingleton<GameCore>.current.socialData.mainRewardCollected = true;
-						GlobalSingleton<GameCore>.current.GatherPearls(10, "social", "login");
+						GlobalSingleton<GameCore>.current.GatherPearls(GameData.Tables.SocialLoginPearls, "social", "login");
 					}
 				};
 			}
