@@ -65,7 +65,7 @@ namespace ObvaLin.Core {
             _lotsWaitingToBuild = new List<Lot>();
             lotsWaitingToBuild = _lotsWaitingToBuild.AsReadOnly();
 
-            _zones = new Zone[6];
+            _zones = new Zone[Tables.MaxZones];
             tutorialData = new TutorialData();
             socialData = new SocialData();
 		}
@@ -416,13 +416,13 @@ namespace ObvaLin.Core {
 		public int GetTotalAchievedMedals() {
 
 			int count = 0;
-			const int maxLevel = 4;
+			const int maxMedal = 4;
 
 			for(int i = 0; i < _lots.Count; ++i)
-				count += Mathf.Min((int)_lots[i].medal, maxLevel);
+				count += Mathf.Min((int)_lots[i].medal, maxMedal);
 
 			for(int i = 0; i < _lotsWaitingToBuild.Count; ++i)
-				count += Mathf.Min((int)_lotsWaitingToBuild[i].medal, maxLevel);
+				count += Mathf.Min((int)_lotsWaitingToBuild[i].medal, maxMedal);
 
 			return count;
 		}
@@ -645,10 +645,10 @@ namespace ObvaLin.Core {
 						return;
 					}
 					while(reader.Read() && reader.Token != JsonToken.ArrayEnd) {
-						var name2 = (string)reader.Value;
+						var hat = (string)reader.Value;
 						// Hat names that Tables does not know are dropped on load.
-						if(Tables.GetHatIndex(name2) < 0) continue;
-						core.hats.Add(name2);
+						if(Tables.GetHatIndex(hat) < 0) continue;
+						core.hats.Add(hat);
 					}
 				} },
                 { "tutorial", (reader, name, core) => {
