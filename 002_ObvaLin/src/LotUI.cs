@@ -266,8 +266,7 @@ namespace ObvaLin
 
 					if (!this._sleepOverlay)
 					{
-						this._sleepOverlay = (LotUISleepOverlay)
-							Instantiate(MainGame.current.lotUISleepOverlayPrototype);
+						this._sleepOverlay = Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 						this._sleepOverlay.Configure(this);
 					}
 				}
@@ -327,7 +326,7 @@ namespace ObvaLin
 	            yield return null;
 	        }
             
-            this._upgradeOverlay = (LotUIUpgradeOverlay)Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
+            this._upgradeOverlay = Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
             this._upgradeOverlay.Configure(this);
         }
 
@@ -375,7 +374,7 @@ namespace ObvaLin
 				}
 
 				Transform trans;
-			    var effect = (GameObject)Instantiate(manAppertEffect);
+			    var effect = Instantiate(manAppertEffect);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -640,7 +639,7 @@ namespace ObvaLin
         private IEnumerator AddCleanersAndOverlayCoroutine()
 	    {
 	        yield return StartCoroutine(AddCleanersCoroutine());
-	        this._sleepOverlay = (LotUISleepOverlay)Instantiate(MainGame.current.lotUISleepOverlayPrototype);
+	        this._sleepOverlay = Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 	        this._sleepOverlay.Configure(this);
 	    }
 
@@ -674,7 +673,7 @@ namespace ObvaLin
 				}
 				
 				Transform trans;
-			    var effect = (GameObject)Instantiate(prefab);
+			    var effect = Instantiate(prefab);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -730,7 +729,7 @@ namespace ObvaLin
                         break;
                     }
 
-                    var effect = (GameObject)Instantiate(MainGame.current.manAppearEffectPrototype);
+                    var effect = Instantiate(MainGame.current.manAppearEffectPrototype);
                     var trans = effect.transform;
                     trans.parent = this._peopleIslands[i].man.transform;
                     trans.localPosition = Vector3.zero;
@@ -911,7 +910,7 @@ namespace ObvaLin
 				        GameObject island_man = island.man.gameObject;
 
                         GameObject dropPearl =
-                            Instantiate(MainGame.current.dropPearlPrototype) as GameObject;
+                            Instantiate(MainGame.current.dropPearlPrototype);
                         dropPearl.transform.parent = island_man.transform.parent;
 
                         dropPearl.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,
@@ -929,7 +928,7 @@ namespace ObvaLin
 				            GameObject island_man = island.man.gameObject;
 
                             GameObject dropCoin =
-                                Instantiate(MainGame.current.dropCoinPrototype) as GameObject;
+                                Instantiate(MainGame.current.dropCoinPrototype);
                             dropCoin.transform.parent = island_man.transform.parent;
 
                             dropCoin.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,
