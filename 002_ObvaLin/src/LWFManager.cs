@@ -7,8 +7,7 @@ namespace ObvaLin
   {
     protected override void DoAwake()
     {
-      Func<string, Texture2D> loadTexture = LoadTexture;
-      LWFObject.SetLoader(LoadData, null, loadTexture, UnloadTexture);
+      LWFObject.SetLoader(LoadData, null, LoadTexture, UnloadTexture);
     }
 
     byte[] LoadData(string path)
