@@ -148,8 +148,7 @@ namespace ObvaLin
                 this.mansInLots.RemoveAt(findIndex);
             }
 
-            KeyValuePair<int, List<ManBase>> d = new KeyValuePair<int, List<ManBase>>(lotIndex, mans);
-            this.mansInLots.Add(d);
+            this.mansInLots.Add(new KeyValuePair<int, List<ManBase>>(lotIndex, mans));
         }
 
         protected override void DoAwake()
@@ -203,8 +202,6 @@ namespace ObvaLin
             float orthoHeight = 2f * worldCamera.orthographicSize;
             float orthoWidth = worldCamera.aspect * orthoHeight;
 
-            float lotHeight = BottomBarHeight;
-
             // This puts the bottom bar's origin at the lower screen edge.
             bottomTransform.position = new Vector3(0f, -0.5f * orthoHeight, 50f);
             bottomTouchLayer.TouchArea.x = -0.5f * orthoWidth;
@@ -238,7 +235,7 @@ namespace ObvaLin
                 }
             }
 
-            LotAreaUI.ConfigureDimensions(lotHeight, orthoHeight, lotContainer);
+            LotAreaUI.ConfigureDimensions(BottomBarHeight, orthoHeight, lotContainer);
 
             GameCore core = GlobalSingleton<GameCore>.current;
             UpdateCoins(core);
