@@ -450,9 +450,9 @@ namespace ObvaLin
                 // The End area needs its overlay loaded after its LotAreaUI exists, because the
                 // overlay takes that area.
                 LotUIBase end = LotUIBase.Create("End");
-                LotAreaUI v = CreateLot(position, end);
-                (end as EmptyLotUI).LoadOverlay(v);
-                return v;
+                LotAreaUI area = CreateLot(position, end);
+                (end as EmptyLotUI).LoadOverlay(area);
+                return area;
             }
 
             // A negative endIndex means the index falls inside core.lots. Positive values lie past
