@@ -461,7 +461,7 @@ public class MainGameScroller : MonoBehaviour {
 				for (int i = affected.start; i < affected.end; ++i) {
 					var t = _areas[i].area.transform;
 					var pos = t.localPosition;
-					pos.x = 450.0f * (_areas[i].index + delta);
+					pos.x = LotAreaUI.Width * (_areas[i].index + delta);
 					t.localPosition = pos;
 				}
 
