@@ -36,7 +36,7 @@ namespace ObvaLin
             MainGame mainGame = SingletonBehaviour<MainGame>.current;
             // Horizontal travel used by Position: half the camera width plus a 300-unit margin, so
             // at t = 1 the panels sit fully off-screen.
-            _controlOffset = mainGame.worldCamera.orthographicSize * mainGame.worldCamera.aspect+300;
+            _controlOffset = mainGame.worldCamera.orthographicSize * mainGame.worldCamera.aspect + MainGameScroller.ExtraHorizontalControlOffset;
 
 
 			Vector3 position = topTransform.localPosition;
