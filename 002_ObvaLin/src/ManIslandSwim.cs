@@ -40,7 +40,7 @@ namespace ObvaLin
 			while(_isActive)
 			{
 				// Waits 0.5 to 3.5 seconds between swims.
-				var waitTime = UnityEngine.Random.Range(WaitTimeMin, 3.5f);
+				var waitTime = UnityEngine.Random.Range(WaitTimeMin, WaitTimeMax);
 				man.SetState("swim_idle");
 				Utilities.RandomizeSpeed(man);
 				float time = 0;
