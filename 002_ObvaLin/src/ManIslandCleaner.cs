@@ -79,8 +79,7 @@ namespace ObvaLin
         IEnumerator e = MoveCoroutine(route, man, 50f);
         while (e.MoveNext())
         {
-          object obj = e.Current;
-          yield return obj;
+          yield return e.Current;
         }
         // Restores the standing bubble offset once walking ends, since the last walk direction
         // left its own offset.
