@@ -61,11 +61,11 @@ namespace ObvaLin
         }
         man.SetState("idle");
         Utilities.RandomizeSpeed(man);
-        float time2 = 0f;
-        while (time2 < waitTime)
+        float idleTime = 0f;
+        while (idleTime < waitTime)
         {
           yield return null;
-          time2 += Time.deltaTime;
+          idleTime += Time.deltaTime;
         }
         if (!_isActive)
         {
