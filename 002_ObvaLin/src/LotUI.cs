@@ -425,8 +425,8 @@ namespace ObvaLin
 			List<int> picked = new List<int>(countToPick);
 			for (int i = from; i < to; i++)
 			{
-				int index = UnityEngine.Random.Range(0, 2);
-				if (index == 0 || countToPick - picked.Count >= (to - i))
+				int coinFlip = UnityEngine.Random.Range(0, 2);
+				if (coinFlip == 0 || countToPick - picked.Count >= (to - i))
 				{
 					picked.Add(i);
 					if (picked.Count == countToPick)
@@ -597,13 +597,13 @@ namespace ObvaLin
 
         public IEnumerator HideTrashSprite(PPSprite sprite)
 	    {
-            float appearTime = 0.25f;
-            float time = appearTime;
+            float hideTime = 0.25f;
+            float time = hideTime;
             while (time > 0)
             {
                 yield return null;
                 time -= Time.deltaTime;
-                sprite.opacity = time / appearTime;
+                sprite.opacity = time / hideTime;
             }
 
 	        sprite.opacity = 0.0f;
