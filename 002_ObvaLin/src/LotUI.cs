@@ -901,11 +901,11 @@ namespace ObvaLin
 				    // values below coinChance give a coin.
 				    float randValue = UnityEngine.Random.Range(0.0f, 1.0f);
 
-				    bool coinDrop = false;
+				    bool moneyDrop = false;
 
 				    if (randValue < MainGame.current.pearlChance && GameCore.current.tutorialData.pearlsPassed)
 				    {
-				        coinDrop = true;
+				        moneyDrop = true;
 
 				        GameObject island_man = island.man.gameObject;
 
@@ -923,7 +923,7 @@ namespace ObvaLin
 				    {
 				        if (randValue < MainGame.current.coinChance && !(island is ManIslandSwim))
 				        {
-				            coinDrop = true;
+				            moneyDrop = true;
 
 				            GameObject island_man = island.man.gameObject;
 
@@ -940,7 +940,7 @@ namespace ObvaLin
                             MainGame.current.coinDropSound.Play();
                         }
 				    }
-				    if(coinDrop)
+				    if(moneyDrop)
 				    {
                         int rndPhrase = UnityEngine.Random.Range(0, GameData.Tables.moneyBubblePhrases.Length);
                         this._bubble.label.text = PPText.Wrap(RalteNex.Localization.GetMessage(GameData.Tables.moneyBubblePhrases[rndPhrase]), 15);
