@@ -371,7 +371,7 @@ namespace ObvaLin
         /// Rechecks the state because the tap handler may still fire after the lot has left
         /// Building.
         /// </summary>
-        private void OnHurryTap(PPButtonBase obj)
+        private void OnHurryTap(PPButtonBase button)
         {
             if (_lot.state != LotState.Building)
             {
