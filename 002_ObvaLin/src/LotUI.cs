@@ -266,8 +266,7 @@ namespace ObvaLin
 
 					if (!this._sleepOverlay)
 					{
-						this._sleepOverlay = (LotUISleepOverlay)
-							Instantiate(MainGame.current.lotUISleepOverlayPrototype);
+						this._sleepOverlay = Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 						this._sleepOverlay.Configure(this);
 					}
 				}
@@ -327,7 +326,7 @@ namespace ObvaLin
 	            yield return null;
 	        }
             
-            this._upgradeOverlay = (LotUIUpgradeOverlay)Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
+            this._upgradeOverlay = Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
             this._upgradeOverlay.Configure(this);
         }
 
@@ -375,7 +374,7 @@ namespace ObvaLin
 				}
 
 				Transform trans;
-			    var effect = (GameObject)Instantiate(manAppertEffect);
+			    var effect = Instantiate(manAppertEffect);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -426,8 +425,8 @@ namespace ObvaLin
 			List<int> picked = new List<int>(countToPick);
 			for (int i = from; i < to; i++)
 			{
-				int index = UnityEngine.Random.Range(0, 2);
-				if (index == 0 || countToPick - picked.Count >= (to - i))
+				int coinFlip = UnityEngine.Random.Range(0, 2);
+				if (coinFlip == 0 || countToPick - picked.Count >= (to - i))
 				{
 					picked.Add(i);
 					if (picked.Count == countToPick)
@@ -598,13 +597,13 @@ namespace ObvaLin
 
         public IEnumerator HideTrashSprite(PPSprite sprite)
 	    {
-            float appearTime = 0.25f;
-            float time = appearTime;
+            float hideTime = 0.25f;
+            float time = hideTime;
             while (time > 0)
             {
                 yield return null;
                 time -= Time.deltaTime;
-                sprite.opacity = time / appearTime;
+                sprite.opacity = time / hideTime;
             }
 
 	        sprite.opacity = 0.0f;
@@ -640,7 +639,7 @@ namespace ObvaLin
         private IEnumerator AddCleanersAndOverlayCoroutine()
 	    {
 	        yield return StartCoroutine(AddCleanersCoroutine());
-	        this._sleepOverlay = (LotUISleepOverlay)Instantiate(MainGame.current.lotUISleepOverlayPrototype);
+	        this._sleepOverlay = Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 	        this._sleepOverlay.Configure(this);
 	    }
 
@@ -674,7 +673,7 @@ namespace ObvaLin
 				}
 				
 				Transform trans;
-			    var effect = (GameObject)Instantiate(prefab);
+			    var effect = Instantiate(prefab);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -730,7 +729,7 @@ namespace ObvaLin
                         break;
                     }
 
-                    var effect = (GameObject)Instantiate(MainGame.current.manAppearEffectPrototype);
+                    var effect = Instantiate(MainGame.current.manAppearEffectPrototype);
                     var trans = effect.transform;
                     trans.parent = this._peopleIslands[i].man.transform;
                     trans.localPosition = Vector3.zero;
@@ -902,16 +901,16 @@ namespace ObvaLin
 				    // values below coinChance give a coin.
 				    float randValue = UnityEngine.Random.Range(0.0f, 1.0f);
 
-				    bool coinDrop = false;
+				    bool moneyDrop = false;
 
 				    if (randValue < MainGame.current.pearlChance && GameCore.current.tutorialData.pearlsPassed)
 				    {
-				        coinDrop = true;
+				        moneyDrop = true;
 
 				        GameObject island_man = island.man.gameObject;
 
                         GameObject dropPearl =
-                            Instantiate(MainGame.current.dropPearlPrototype) as GameObject;
+                            Instantiate(MainGame.current.dropPearlPrototype);
                         dropPearl.transform.parent = island_man.transform.parent;
 
                         dropPearl.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,
@@ -924,12 +923,12 @@ namespace ObvaLin
 				    {
 				        if (randValue < MainGame.current.coinChance && !(island is ManIslandSwim))
 				        {
-				            coinDrop = true;
+				            moneyDrop = true;
 
 				            GameObject island_man = island.man.gameObject;
 
                             GameObject dropCoin =
-                                Instantiate(MainGame.current.dropCoinPrototype) as GameObject;
+                                Instantiate(MainGame.current.dropCoinPrototype);
                             dropCoin.transform.parent = island_man.transform.parent;
 
                             dropCoin.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,
@@ -941,7 +940,7 @@ namespace ObvaLin
                             MainGame.current.coinDropSound.Play();
                         }
 				    }
-				    if(coinDrop)
+				    if(moneyDrop)
 				    {
                         int rndPhrase = UnityEngine.Random.Range(0, GameData.Tables.moneyBubblePhrases.Length);
                         this._bubble.label.text = PPText.Wrap(RalteNex.Localization.GetMessage(GameData.Tables.moneyBubblePhrases[rndPhrase]), 15);

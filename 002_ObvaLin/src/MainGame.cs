@@ -148,8 +148,7 @@ namespace ObvaLin
                 this.mansInLots.RemoveAt(findIndex);
             }
 
-            KeyValuePair<int, List<ManBase>> d = new KeyValuePair<int, List<ManBase>>(lotIndex, mans);
-            this.mansInLots.Add(d);
+            this.mansInLots.Add(new KeyValuePair<int, List<ManBase>>(lotIndex, mans));
         }
 
         protected override void DoAwake()
@@ -203,8 +202,6 @@ namespace ObvaLin
             float orthoHeight = 2f * worldCamera.orthographicSize;
             float orthoWidth = worldCamera.aspect * orthoHeight;
 
-            float lotHeight = BottomBarHeight;
-
             // This puts the bottom bar's origin at the lower screen edge.
             bottomTransform.position = new Vector3(0f, -0.5f * orthoHeight, 50f);
             bottomTouchLayer.TouchArea.x = -0.5f * orthoWidth;
@@ -238,7 +235,7 @@ namespace ObvaLin
                 }
             }
 
-            LotAreaUI.ConfigureDimensions(lotHeight, orthoHeight, lotContainer);
+            LotAreaUI.ConfigureDimensions(BottomBarHeight, orthoHeight, lotContainer);
 
             GameCore core = GlobalSingleton<GameCore>.current;
             UpdateCoins(core);
@@ -326,7 +323,7 @@ namespace ObvaLin
             if (currentFullScreenPopup is MenuPopup && (currentFullScreenPopup as MenuPopup).isMainMenu) {
                 currentFullScreenPopup = null;
             } else {
-                currentFullScreenPopup = Instantiate(menuPopupPrototype, new Vector3(0f, 0f, 55f), Quaternion.identity) as MenuPopup;
+                currentFullScreenPopup = Instantiate(menuPopupPrototype, new Vector3(0f, 0f, 55f), Quaternion.identity);
             }
         }
         void OnBuyTap(PPButtonBase button)
@@ -400,11 +397,11 @@ namespace ObvaLin
 
         LotAreaUI CreateLot(int position, LotUIBase lot)
         {
-            LotAreaUI areaUI = Instantiate(lotUIPrototype) as LotAreaUI;
+            LotAreaUI areaUI = Instantiate(lotUIPrototype);
             Transform tr = areaUI.transform;
             tr.parent = lotContainer;
             // Areas are laid out left to right at a fixed 450-unit pitch per position.
-            tr.localPosition = new Vector3( BottomBarWidth * (float)position, 0f, 0f );
+            tr.localPosition = new Vector3( BottomBarWidth * position, 0f, 0f );
 
             areaUI.Configure( position, lot );
 
@@ -453,9 +450,9 @@ namespace ObvaLin
                 // The End area needs its overlay loaded after its LotAreaUI exists, because the
                 // overlay takes that area.
                 LotUIBase end = LotUIBase.Create("End");
-                LotAreaUI v = CreateLot(position, end);
-                (end as EmptyLotUI).LoadOverlay(v);
-                return v;
+                LotAreaUI area = CreateLot(position, end);
+                (end as EmptyLotUI).LoadOverlay(area);
+                return area;
             }
 
             // A negative endIndex means the index falls inside core.lots. Positive values lie past

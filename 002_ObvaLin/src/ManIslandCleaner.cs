@@ -61,11 +61,11 @@ namespace ObvaLin
         }
         man.SetState("idle");
         Utilities.RandomizeSpeed(man);
-        float time2 = 0f;
-        while (time2 < waitTime)
+        float idleTime = 0f;
+        while (idleTime < waitTime)
         {
           yield return null;
-          time2 += Time.deltaTime;
+          idleTime += Time.deltaTime;
         }
         if (!_isActive)
         {
@@ -79,8 +79,7 @@ namespace ObvaLin
         IEnumerator e = MoveCoroutine(route, man, 50f);
         while (e.MoveNext())
         {
-          object obj = e.Current;
-          yield return obj;
+          yield return e.Current;
         }
         // Restores the standing bubble offset once walking ends, since the last walk direction
         // left its own offset.
