@@ -53,11 +53,11 @@ namespace ObvaLin
 
 				man.SetState("idle");
 				Utilities.RandomizeSpeed(man);
-				float time2 = 0;
-				while(time2 < waitTime)
+				float idleTime = 0;
+				while(idleTime < waitTime)
 				{
 					yield return null;
-					time2 += Time.deltaTime;
+					idleTime += Time.deltaTime;
 				}
 				if(!_isActive)
 					break;
