@@ -34,8 +34,8 @@ namespace ObvaLin {
 			_sprite.spriteBundle = uiJob.zonesSpriteBundles[MiniGame.ZoneIndex];
 			_elementPosition = cellElementSprite.transform.localPosition;
 			
-			// Event 2 is the field reset; every cell goes back to closed then.
-			MiniGame.current.events.AddEventListener(2, RefreshCell);
+			// A game restart is the field reset; every cell goes back to closed then.
+			MiniGame.current.events.AddEventListener(MiniGame.GameRestartEvent, RefreshCell);
 		}
 
 		public IEnumerator OpenIfNotEmpty() {
