@@ -79,7 +79,7 @@ namespace ObvaLin
 			
 			// The finish button blinks while the tutorial is unfinished (stage other than 99 or
 			// queued steps) or a lot needs the player on the beach.
-			if(GameCore.current.tutorialData.stage!=99 || GameCore.current.tutorialData.queue.Count>0 || _needBeachAction == true)
+			if(GameCore.current.tutorialData.stage!=Tutorial.TUTORIAL_NONE || GameCore.current.tutorialData.queue.Count>0 || _needBeachAction == true)
 			{
 				StartCoroutine(StartBlinkingFinishButton());
 			}
