@@ -50,7 +50,7 @@ namespace ObvaLin
                 zero.z -= 0.01f;
             }
             // In tutorial stage 9 the guide is shown to explain hats.
-            if (GameCore.current.tutorialData.stage != 9)
+            if (GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_HATS)
                 return;
             MainGame.current.tutorial.ShowAnnaIfNeeded();
         }
@@ -59,7 +59,7 @@ namespace ObvaLin
         {
             // Closing and buying are blocked during tutorial stage 9 so the player stays on this
             // step.
-            if (GameCore.current.tutorialData.stage == 9)
+            if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
                 return;
             this.Close();
             MainGame.current.currentFullScreenPopup = (PopupBase)UnityEngine.Object.Instantiate((UnityEngine.Object)this.resourceBuyPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
@@ -74,7 +74,7 @@ namespace ObvaLin
 
         private void OnCloseTap(PPButtonBase obj)
         {
-            if (GameCore.current.tutorialData.stage == 9 || this.isLocked)
+            if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS || this.isLocked)
                 return;
             this.ClosePopup();
         }

@@ -156,7 +156,7 @@ namespace ObvaLin
 			
 			// Tutorial stage 9: only the two panama hats stay tappable, and both price buttons are
 			// disabled until the hero's hat changes.
-			if(GameCore.current.tutorialData.stage==9)
+			if(GameCore.current.tutorialData.stage==Tutorial.TUTORIAL_HATS)
 			{
 				if(_hat.name=="PanamaMan"||_hat.name=="PanamaWoman")
 				{
@@ -175,11 +175,11 @@ namespace ObvaLin
 		{
 			// Waits for substage 5 of stage 9; leaves at once if the tutorial has moved past stage
 			// 9.
-			while(GameCore.current.tutorialData.stage == 9 && GameCore.current.tutorialData.subStage != 5)
+			while(GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS && GameCore.current.tutorialData.subStage != 5)
 			{
 				yield return null;
 			}
-			if(GameCore.current.tutorialData.stage != 9) yield break;
+			if(GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_HATS) yield break;
 			_tutorialArrow = Instantiate(arrowPrototype) as AnimationRightLeftMove;
 			_tutorialArrow.transform.parent = tutorialArrowSpot.transform;
 			_tutorialArrow.transform.localPosition = Vector3.zero;
@@ -187,7 +187,7 @@ namespace ObvaLin
 			
 			// Blinks the hat button between hover and normal states every 0.2 s for as long as
 			// substage 5 lasts.
-			while(GameCore.current.tutorialData.stage == 9 && GameCore.current.tutorialData.subStage == 5)
+			while(GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS && GameCore.current.tutorialData.subStage == 5)
 			{
 				hatButton.GetComponent<PPSprite>().Play(hatButton.HoverState);
 				yield return new WaitForSeconds(0.2f);
@@ -298,7 +298,7 @@ namespace ObvaLin
 			
 			// Putting the tutorial hat on during stage 9, substage 5 moves the tutorial forward
 			// and hides the arrow.
-			if(GameCore.current.tutorialData.stage == 9 && GameCore.current.tutorialData.subStage == 5 && info.hat == _hat.name)
+			if(GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS && GameCore.current.tutorialData.subStage == 5 && info.hat == _hat.name)
 			{
 				MainGame.current.tutorial.NextStep();
 				if(_tutorialArrow)
