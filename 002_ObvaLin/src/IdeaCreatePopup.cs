@@ -52,8 +52,8 @@ namespace ObvaLin
 			int levelProgress = 0;
 			int levelsLeft = 0;
 			if (currentLot != null) {
-				levelProgress = currentLot.itemCount%5;
-				levelsLeft = 5 - levelProgress;
+				levelProgress = currentLot.itemCount%GameData.Tables.LotItemsPerLevel;
+				levelsLeft = GameData.Tables.LotItemsPerLevel - levelProgress;
 				
 				// The boy animation is configured before base.Start so it appears along with the
 				// popup.
@@ -63,7 +63,7 @@ namespace ObvaLin
 				
 				if (currentLot.itemCount == 0) // new one
 					_currentSound = soundNew;
-				else if(levelsLeft == 5) // level uped
+				else if(levelsLeft == GameData.Tables.LotItemsPerLevel) // level uped
 					_currentSound = soundComplete;
 				else
 					_currentSound = sound;
@@ -111,7 +111,7 @@ namespace ObvaLin
 			}
 			else if(currentLot.itemCount!=0)
 			{//Show stuff for lot that was already created
-				if(levelsLeft==5)
+				if(levelsLeft==GameData.Tables.LotItemsPerLevel)
 				{
 					hideWhenCreated.SetActive(true);
 					levelsLeftText.gameObject.SetActive(false);
@@ -161,7 +161,7 @@ namespace ObvaLin
 			}
 			else if(levelProgress==0 &&  currentLot.itemCount != 0)	{
 				// 25 items means 5 completed levels of 5.
-				bool maxLevelJustReached = currentLot.itemCount>=25;
+				bool maxLevelJustReached = currentLot.itemCount>=GameData.Tables.MaxLotItems;
 				yield return StartCoroutine(UpdateFillBar(levelProgress, _item.isMaxed, maxLevelJustReached));
 				if(maxLevelJustReached)
 				{
@@ -236,7 +236,7 @@ namespace ObvaLin
 			}
 
 			// Same cropping scheme as the medal bar, with 5 steps instead of 10.
-			int partPerProgLevel = (int)fillBar.width/5;
+			int partPerProgLevel = (int)fillBar.width/GameData.Tables.LotItemsPerLevel;
 			int crop = 0;
 			int baseCrop = 0;
 
@@ -251,8 +251,8 @@ namespace ObvaLin
 			}
 			else
 			{
-				baseCrop = (5 - levelProgress + 1)*partPerProgLevel;
-				crop = (5 - levelProgress)*partPerProgLevel;
+				baseCrop = (GameData.Tables.LotItemsPerLevel - levelProgress + 1)*partPerProgLevel;
+				crop = (GameData.Tables.LotItemsPerLevel - levelProgress)*partPerProgLevel;
 			}
 
 			fillBar.crop = new RectOffset(0, baseCrop, 0, 0);
