@@ -288,7 +288,7 @@ namespace ObvaLin
 				// finishes.
 				GameCore.current.tutorialData.StoreStage();
 				
-				GameCore.current.tutorialData.stage = 7;
+				GameCore.current.tutorialData.stage = Tutorial.TUTORIAL_UPGRADES;
 				GameCore.current.tutorialData.subStage = 0;
 
 				StartCoroutine(MiniGame.current.tutorial.SummonAnna());
