@@ -50,7 +50,7 @@ namespace ObvaLin
 
 			// A medal is "just maxed" when the item count lands on a multiple of 10 and the lot
 			// already holds a medal.
-			data.justMaxed = (currentLot.medalItemsCount%10 == 0)
+			data.justMaxed = (currentLot.medalItemsCount%GameData.Tables.LotItemsPerMedal == 0)
 				&& currentLot.medal != Lot.MedalsType.None;
 			
 			data.treasure = currentLot.medal == Lot.MedalsType.Treasure;
@@ -103,7 +103,7 @@ namespace ObvaLin
 			// was prepared.
 			bool justMaxed = 
 				_dataSet ? _data.justMaxed : (
-				currentLot.medalItemsCount%10 == 0
+				currentLot.medalItemsCount%GameData.Tables.LotItemsPerMedal == 0
 				&& currentLot.medal != Lot.MedalsType.None);
 								   
 			GlobalSingleton<PPSoundManager>.current.PlaySound( justMaxed ? soundComplete : sound );  
@@ -125,7 +125,7 @@ namespace ObvaLin
 			
 			bool justMaxed = 
 				_dataSet ? _data.justMaxed : (
-				currentLot.medalItemsCount%10 == 0
+				currentLot.medalItemsCount%GameData.Tables.LotItemsPerMedal == 0
 				&& currentLot.medal != Lot.MedalsType.None);
 
 			bool treasure =  _dataSet ? _data.treasure : currentLot.medal == Lot.MedalsType.Treasure;
@@ -161,7 +161,7 @@ namespace ObvaLin
 				}
 			}
 			
-			StartCoroutine(UpdateFillBar(currentLot.medalItemsCount%10, false, false));
+			StartCoroutine(UpdateFillBar(currentLot.medalItemsCount%GameData.Tables.LotItemsPerMedal, false, false));
 		}
 
 		private void ShowRouletteRes(PPButtonBase b) {
@@ -253,7 +253,7 @@ namespace ObvaLin
 		/// </summary>
 		public IEnumerator UpdateFillBar(int levelProgress, bool isMaxed, bool maxLevelJustReached)
 		{
-			int partPerProgLevel = (int)fillBar.width/10;
+			int partPerProgLevel = (int)fillBar.width/GameData.Tables.LotItemsPerMedal;
 			int crop = 0;
 			int baseCrop = 0;
 			
@@ -270,8 +270,8 @@ namespace ObvaLin
 			{
 				// For progress 3: baseCrop = 8 parts, crop = 7 parts, so the bar grows by one
 				// tenth.
-				baseCrop = (10 - levelProgress + 1)*partPerProgLevel;
-				crop = (10 - levelProgress)*partPerProgLevel;
+				baseCrop = (GameData.Tables.LotItemsPerMedal - levelProgress + 1)*partPerProgLevel;
+				crop = (GameData.Tables.LotItemsPerMedal - levelProgress)*partPerProgLevel;
 			}
 			
 			fillBar.crop = new RectOffset(0, baseCrop, 0, 0);
