@@ -25,8 +25,7 @@ namespace ObvaLin
 		/// </summary>
 		public static GeneralCleanPopup Create( float z )
 		{
-			var popup = (GeneralCleanPopup)UnityEngine.Object.Instantiate( UnityEngine.Resources.Load( "Prefabs/GeneralCleanPopup", typeof( GeneralCleanPopup ) ), new UnityEngine.Vector3( 0f, 0f, z ), UnityEngine.Quaternion.identity );
-			return popup;
+			return (GeneralCleanPopup)UnityEngine.Object.Instantiate( UnityEngine.Resources.Load( "Prefabs/GeneralCleanPopup", typeof( GeneralCleanPopup ) ), new UnityEngine.Vector3( 0f, 0f, z ), UnityEngine.Quaternion.identity );
 		}
 		
 		protected override void OnConfigure()
