@@ -30,12 +30,12 @@ namespace ObvaLin
             if (!GlobalSingletonBehaviour<IapManager>.current.CanMakePayments)
                 AlertPopup.Create(z, Localization.GetMessage("Main.ShopIsNotAvailAndNoCoins"));
             else
-                PromptPopup.CreateTitle(z, Localization.GetMessage("Main.NotEnoughCoins"), Localization.GetMessage("Main.WantToBuyCoins")).onResult = (Action<PromptPopup>)(popup =>
+                PromptPopup.CreateTitle(z, Localization.GetMessage("Main.NotEnoughCoins"), Localization.GetMessage("Main.WantToBuyCoins")).onResult = popup =>
                 {
                     if (popup.result != PromptPopupResult.Yes)
                         return;
                     UnityEngine.Object.Instantiate((UnityEngine.Object)Resources.Load<GoldBuyPopup>("Prefabs/GoldBuyPopup"), new Vector3(0.0f, 0.0f, popup.transform.position.z), Quaternion.identity);
-                });
+                };
         }
 
         protected override void OnConfigure()
@@ -49,7 +49,7 @@ namespace ObvaLin
                 // Coin amounts come from the local table; buttons whose product id is not there
                 // keep their prefab text.
                 if (ObvaLin.GameData.Tables.InApps.TryGetValue(buyGoldButton.fullInApp, out inApp))
-                    this._buttons[index].amountText.text = inApp.value.ToString("N0", (IFormatProvider)ObvaLin.GameData.Tables.numberFormat);
+                    this._buttons[index].amountText.text = inApp.value.ToString("N0", ObvaLin.GameData.Tables.numberFormat);
             }
             this.closeButton.Tap = new Action<PPButtonBase>(this.CloseHandler);
             // Prices are requested from the store in the background and filled in by
