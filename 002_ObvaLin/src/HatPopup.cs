@@ -26,8 +26,8 @@ namespace ObvaLin
             this.top.transform.localPosition = localPosition;
             this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
             Vector3 zero = Vector3.zero;
-            List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>((IEnumerable<ObvaLin.GameData.Tables.Hat>)ObvaLin.GameData.Tables.hats);
-            hatList.Sort((Comparison<ObvaLin.GameData.Tables.Hat>)((x, y) => x.level.CompareTo(y.level)));
+            List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>(ObvaLin.GameData.Tables.hats);
+            hatList.Sort((x, y) => x.level.CompareTo(y.level));
             // Goes from the end so RemoveAt does not shift entries still to be checked.
             for (int index = hatList.Count - 1; index >= 0; --index)
             {
