@@ -25,7 +25,7 @@ namespace ObvaLin
             localPosition.z -= 2f;
             this.top.transform.localPosition = localPosition;
             this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
-            Vector3 zero = Vector3.zero;
+            Vector3 blockPosition = Vector3.zero;
             List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>(ObvaLin.GameData.Tables.hats);
             hatList.Sort((x, y) => x.level.CompareTo(y.level));
             // Goes from the end so RemoveAt does not shift entries still to be checked.
@@ -42,12 +42,12 @@ namespace ObvaLin
                 hatPopupBlock.Configure(this, hatList[index], this.manInfo);
                 Transform transform = hatPopupBlock.transform;
                 transform.parent = this.blockContainer;
-                transform.localPosition = zero;
+                transform.localPosition = blockPosition;
                 transform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
                 this._slots[index] = transform;
-                zero.y -= this.blockSpacing;
+                blockPosition.y -= this.blockSpacing;
                 // A small z step per row keeps overlapping rows in a fixed draw order.
-                zero.z -= 0.01f;
+                blockPosition.z -= 0.01f;
             }
             // In tutorial stage 9 the guide is shown to explain hats.
             if (GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_HATS)
