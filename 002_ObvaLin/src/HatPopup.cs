@@ -40,11 +40,11 @@ namespace ObvaLin
             {
                 HatPopupBlock hatPopupBlock = (HatPopupBlock)UnityEngine.Object.Instantiate((UnityEngine.Object)this.blockPrototype);
                 hatPopupBlock.Configure(this, hatList[index], this.manInfo);
-                Transform transform = hatPopupBlock.transform;
-                transform.parent = this.blockContainer;
-                transform.localPosition = blockPosition;
-                transform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
-                this._slots[index] = transform;
+                Transform blockTransform = hatPopupBlock.transform;
+                blockTransform.parent = this.blockContainer;
+                blockTransform.localPosition = blockPosition;
+                blockTransform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
+                this._slots[index] = blockTransform;
                 blockPosition.y -= this.blockSpacing;
                 // A small z step per row keeps overlapping rows in a fixed draw order.
                 blockPosition.z -= 0.01f;
