@@ -962,10 +962,9 @@ namespace ObvaLin.GameData {
         }
 
         /// <summary>
-        /// Lot names are unique in the table, so at most one lot matches. The out parameter named
-        /// pattern holds the lot index.
+        /// Lot names are unique in the table, so at most one lot matches.
         /// </summary>
-        public static bool GetLotIndex(string name, out int zone, out int pattern)
+        public static bool GetLotIndex(string name, out int zone, out int lot)
         {
             for (int iz = 0; iz < _zones.Length; ++iz) {
                 for (int i = 0; i < _zones[iz].lots.Length; ++i) {
@@ -973,12 +972,12 @@ namespace ObvaLin.GameData {
                         continue;
                     }
                     zone = iz;
-                    pattern = i;
+                    lot = i;
                     return true;
                 }
             }
             zone = -1;
-            pattern = -1;
+            lot = -1;
             return false;
         }
         
