@@ -25,9 +25,9 @@ namespace ObvaLin
             localPosition.z -= 2f;
             this.top.transform.localPosition = localPosition;
             this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
-            Vector3 zero = Vector3.zero;
-            List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>((IEnumerable<ObvaLin.GameData.Tables.Hat>)ObvaLin.GameData.Tables.hats);
-            hatList.Sort((Comparison<ObvaLin.GameData.Tables.Hat>)((x, y) => x.level.CompareTo(y.level)));
+            Vector3 blockPosition = Vector3.zero;
+            List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>(ObvaLin.GameData.Tables.hats);
+            hatList.Sort((x, y) => x.level.CompareTo(y.level));
             // Goes from the end so RemoveAt does not shift entries still to be checked.
             for (int index = hatList.Count - 1; index >= 0; --index)
             {
@@ -40,17 +40,17 @@ namespace ObvaLin
             {
                 HatPopupBlock hatPopupBlock = (HatPopupBlock)UnityEngine.Object.Instantiate((UnityEngine.Object)this.blockPrototype);
                 hatPopupBlock.Configure(this, hatList[index], this.manInfo);
-                Transform transform = hatPopupBlock.transform;
-                transform.parent = this.blockContainer;
-                transform.localPosition = zero;
-                transform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
-                this._slots[index] = transform;
-                zero.y -= this.blockSpacing;
+                Transform blockTransform = hatPopupBlock.transform;
+                blockTransform.parent = this.blockContainer;
+                blockTransform.localPosition = blockPosition;
+                blockTransform.GetComponent<PPOpacityController>().opacityController = this.opacityController;
+                this._slots[index] = blockTransform;
+                blockPosition.y -= this.blockSpacing;
                 // A small z step per row keeps overlapping rows in a fixed draw order.
-                zero.z -= 0.01f;
+                blockPosition.z -= 0.01f;
             }
             // In tutorial stage 9 the guide is shown to explain hats.
-            if (GameCore.current.tutorialData.stage != 9)
+            if (GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_HATS)
                 return;
             MainGame.current.tutorial.ShowAnnaIfNeeded();
         }
@@ -59,7 +59,7 @@ namespace ObvaLin
         {
             // Closing and buying are blocked during tutorial stage 9 so the player stays on this
             // step.
-            if (GameCore.current.tutorialData.stage == 9)
+            if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
                 return;
             this.Close();
             MainGame.current.currentFullScreenPopup = (PopupBase)UnityEngine.Object.Instantiate((UnityEngine.Object)this.resourceBuyPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
@@ -74,7 +74,7 @@ namespace ObvaLin
 
         private void OnCloseTap(PPButtonBase obj)
         {
-            if (GameCore.current.tutorialData.stage == 9 || this.isLocked)
+            if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS || this.isLocked)
                 return;
             this.ClosePopup();
         }
