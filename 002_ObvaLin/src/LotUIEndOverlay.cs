@@ -16,14 +16,14 @@ namespace ObvaLin
             MakeBackground(lot);
 
             button.Tap = OnButtonTap;
-            if (Core.GameCore.current.tutorialData.stage > 1)
+            if (Core.GameCore.current.tutorialData.stage > Tutorial.TUTORIAL_SWIPE_AND_BUILD)
             {
                 gameObject.SetActive(true);
 
             }
             // At tutorial stage 4 the button blinks, and the guide arrow hides once the scroller
             // reaches this slot.
-            if (Core.GameCore.current.tutorialData.stage == 4)
+            if (Core.GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_LOTS_STORY)
             {
                 StartCoroutine(WaitStageStartBlinking());
                 SingletonBehaviour<MainGame>.current.scroller.CurrentLotIndexChanged.AddListener(OnCurrentLotIndexChanged);

@@ -34,7 +34,7 @@ namespace ObvaLin
 
             this.button.Tap = this.OnButtonTap;
             this.MakeBackground(lot);
-            if (Core.GameCore.current.tutorialData.stage == 4)//button blink
+            if (Core.GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_LOTS_STORY)//button blink
             {
                 if (Core.GameCore.current.tutorialData.subStage == 2 || Core.GameCore.current.tutorialData.subStage == 3)
                 {
@@ -50,7 +50,7 @@ namespace ObvaLin
         private void OnButtonTap(PPButtonBase button)
         {
             //connected with main tutor
-            if (Core.GameCore.current.tutorialData.stage == 4 && Core.GameCore.current.tutorialData.subStage == 2)
+            if (Core.GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_LOTS_STORY && Core.GameCore.current.tutorialData.subStage == 2)
             {
                 return;
             }
@@ -147,13 +147,13 @@ namespace ObvaLin
                 {
                     yield break;
                 }
-                if (Core.GameCore.current.tutorialData.stage != 99)
+                if (Core.GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_NONE)
                 {
                     yield break;
                 }
 
                 SingletonBehaviour<MainGame>.current.tutorial.lastLotUi = this.lotUI;
-                Core.GameCore.current.tutorialData.AddStageFirst(9);
+                Core.GameCore.current.tutorialData.AddStageFirst(Tutorial.TUTORIAL_HATS);
                 SingletonBehaviour<MainGame>.current.tutorial.ShowAnnaIfNeeded();
             }
 
@@ -169,14 +169,14 @@ namespace ObvaLin
             butTrasns.localScale = Vector3.zero;
 
 
-            while (Core.GameCore.current.tutorialData.stage == 4 && (Core.GameCore.current.tutorialData.subStage == 2))
+            while (Core.GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_LOTS_STORY && (Core.GameCore.current.tutorialData.subStage == 2))
             {
 
                 yield return null;
             }
             butTrasns.localScale = oldScale;
 
-            while (Core.GameCore.current.tutorialData.stage == 4)
+            while (Core.GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_LOTS_STORY)
             {
                 if (button == null) yield break;
                 button.GetComponent<PPSprite>().Play((button as PPSpriteButton).HoverState);
