@@ -55,7 +55,7 @@ namespace ObvaLin
 				man.opacity = 0f;
 				while (PPTextureManager.current.isLoading)
 					yield return null;
-				GameObject effectObj = (GameObject)UnityEngine.Object.Instantiate(prefab);
+				GameObject effectObj = UnityEngine.Object.Instantiate(prefab);
 				Transform effectTr = effectObj.transform;
 				effectTr.parent = man.transform;
 				effectTr.localPosition = Vector3.zero;

@@ -23,7 +23,7 @@ namespace ObvaLin
 			int count = Mathf.Min(GameCore.current.lotsWaitingToBuild.Count, _slots.Length);
 			for (int i = 0; i < count; i++)
 			{
-				BuildSelectBlock block = (BuildSelectBlock)Object.Instantiate(blockPrototype);
+				BuildSelectBlock block = Object.Instantiate(blockPrototype);
 				if (i == 0)
 					block.transform.localScale = new Vector3(10f, 10f, 10f);
 				block.Configure(this, GameCore.current.lotsWaitingToBuild[i]);

@@ -26,7 +26,7 @@ namespace ObvaLin
 		/// </summary>
 		void OnAnnaTap(PPButtonBase button)
 		{
-			NewVisitorPopup popup = (NewVisitorPopup)Instantiate(MainGame.current.newVisitorPopupPrototype, new Vector3(0f, 0f, 20f), Quaternion.identity);
+			NewVisitorPopup popup = Instantiate(MainGame.current.newVisitorPopupPrototype, new Vector3(0f, 0f, 20f), Quaternion.identity);
 			popup.SetData(new ManInfo(
 				Localization.GetMessage("Main.Man.Anna.Name"),
 				Localization.GetMessage("Main.Man.Anna.Profession"),

@@ -49,7 +49,7 @@ namespace ObvaLin
 				StartCoroutine(_bubbleCoroutine);
 			}
 
-			CentralOfficeLotUIControl control = (CentralOfficeLotUIControl)GameObject.Instantiate(controlPrototype);
+			CentralOfficeLotUIControl control = GameObject.Instantiate(controlPrototype);
 			control.Configure();
 			// At tutorial stage 0 the control is hidden and disabled; at stage 1, or at stage 6
 			// with enough coins to unlock zone 1, it blinks.

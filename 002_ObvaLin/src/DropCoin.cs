@@ -241,7 +241,7 @@ namespace ObvaLin
 			}
 
 			for (int i = 0; i < coinsCount; i++) {
-				GameObject flyCoin = Instantiate (flyCoinPrototype) as GameObject;
+				GameObject flyCoin = Instantiate (flyCoinPrototype);
 				flyCoin.transform.position = new Vector3 (transform.position.x, transform.position.y, transform.position.z - 1);
 				float randomScale = Random.Range(flyCoin.transform.localScale.x - 0.1f, flyCoin.transform.localScale.x);
 				flyCoin.transform.localScale = new Vector3 (randomScale, randomScale, 1);
@@ -302,7 +302,7 @@ namespace ObvaLin
 		public IEnumerator Gather()
 			//	разрушаем монету
 		{
-			GameObject particle = Instantiate(gatherParticle) as GameObject;
+			GameObject particle = Instantiate(gatherParticle);
 			particle.transform.parent = transform;
 			particle.transform.localPosition = new Vector3(0, 0, -2);
 			particle.transform.localScale = gatherParticle.transform.localScale;

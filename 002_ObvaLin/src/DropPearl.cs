@@ -134,7 +134,7 @@ namespace ObvaLin
 
         public IEnumerator Gather()
         {
-            GameObject particle = UnityEngine.Object.Instantiate(this.gatherParticle) as GameObject;
+            GameObject particle = UnityEngine.Object.Instantiate(this.gatherParticle);
             // Placed as a child first to take the pearl's position, then moved to the parent so it
             // stays behind when the pearl flies off.
             particle.transform.parent = this.transform;

@@ -29,7 +29,7 @@ namespace ObvaLin
             this.lotArea = area;
             if (this._overlay)
                 return;
-            this._overlay = (LotUIEndOverlay)Instantiate(this.overlayPrototype);
+            this._overlay = Instantiate(this.overlayPrototype);
             this._overlay.Configure(this);
         }
 
@@ -91,7 +91,7 @@ namespace ObvaLin
 
         private void OnArchitectTap(PPButtonBase button)
         {
-            NewVisitorPopup newVisitorPopup = (NewVisitorPopup)Instantiate(MainGame.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20f), Quaternion.identity);
+            NewVisitorPopup newVisitorPopup = Instantiate(MainGame.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20f), Quaternion.identity);
             newVisitorPopup.SetData(new ManInfo(Localization.GetMessage("Main.Man.Ted.Name"), Localization.GetMessage("Main.Man.Ted.Profession"), new string[2]
             {
         Localization.GetMessage("Main.Man.Ted.Hobby.1"),

@@ -141,7 +141,7 @@ namespace ObvaLin {
 		}
 
 		public void PlayParticle() {
-			GameObject particle = Instantiate(uiJob.cellOpenParticle) as GameObject;
+			GameObject particle = Instantiate(uiJob.cellOpenParticle);
 			particle.transform.parent = transform;
 			particle.transform.localPosition = new Vector3(0, 0, -5);
 
@@ -263,7 +263,7 @@ namespace ObvaLin {
 			}
 			
 			for (int i = 0; i < coinsCount; i++) {
-				GameObject flyCoin = Instantiate(uiJob.flyCoinPrototype) as GameObject;
+				GameObject flyCoin = Instantiate(uiJob.flyCoinPrototype);
 				flyCoin.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z - 3);
 				float randomScale = UnityEngine.Random.Range(flyCoin.transform.localScale.x - 0.1f, flyCoin.transform.localScale.x);
 				flyCoin.transform.localScale = new Vector3(randomScale, randomScale, 1);

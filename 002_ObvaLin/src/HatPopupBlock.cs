@@ -180,7 +180,7 @@ namespace ObvaLin
 				yield return null;
 			}
 			if(GameCore.current.tutorialData.stage != Tutorial.TUTORIAL_HATS) yield break;
-			_tutorialArrow = Instantiate(arrowPrototype) as AnimationRightLeftMove;
+			_tutorialArrow = Instantiate(arrowPrototype);
 			_tutorialArrow.transform.parent = tutorialArrowSpot.transform;
 			_tutorialArrow.transform.localPosition = Vector3.zero;
 			StartCoroutine(_tutorialArrow.StartAnimation(0f));
@@ -249,7 +249,7 @@ namespace ObvaLin
 			// of the premium-currency offer.
 			if(price!=0)
 			{
-				NeedResourcesPopup npopup = Instantiate(needResourcesPrototype, new Vector3(0,0,20), Quaternion.identity) as NeedResourcesPopup;
+				NeedResourcesPopup npopup = Instantiate(needResourcesPrototype, new Vector3(0,0,20), Quaternion.identity);
 				
 				npopup.SetPriceAndHat(price, _hat.name);
 				npopup.SetToAdd(shellMiss, starMiss, turtleMiss, ambersMiss);

@@ -166,7 +166,7 @@ namespace ObvaLin
 
 		private void ShowRouletteRes(PPButtonBase b) {
 			
-			_roulette = Instantiate (rouletteResPrototype, new Vector3 (0, 0, -10), Quaternion.identity) as Roulette;
+			_roulette = Instantiate (rouletteResPrototype, new Vector3 (0, 0, -10), Quaternion.identity);
 			
 			if (_dataSet && _data.hasSpin) {
 				_roulette.SetSpin (ref _data.spin);
@@ -189,10 +189,10 @@ namespace ObvaLin
 			// Without precomputed data the turtle roll is made again here, using the same chance
 			// as MakeData.
 			if ((_dataSet && _data.hasTurtles) || (! _dataSet && Random.Range (0, 100) < turtleChance)) {//Show turtles
-				_roulette = Instantiate (rouletteGoldTurtlePrototype, new Vector3 (0, 0, -10), Quaternion.identity) as Roulette;
+				_roulette = Instantiate (rouletteGoldTurtlePrototype, new Vector3 (0, 0, -10), Quaternion.identity);
 			}
 			else {//Show good roulette 
-				_roulette = Instantiate (rouletteGoldPrototype, new Vector3 (0, 0, -10), Quaternion.identity) as Roulette;
+				_roulette = Instantiate (rouletteGoldPrototype, new Vector3 (0, 0, -10), Quaternion.identity);
 			}	
 
 			if (_dataSet && _data.hasSpin) {
@@ -235,12 +235,12 @@ namespace ObvaLin
 		{
 			yield return StartCoroutine(WaitScaleEnd());
 			
-			GameObject particle = Instantiate(newLevelParticle) as GameObject;
+			GameObject particle = Instantiate(newLevelParticle);
 			
 			particle.transform.parent = iconSprite.transform;
 			particle.transform.localPosition = new Vector3(0, 0, -3);
 			
-			particle = Instantiate(newLevelBarParticle) as GameObject;
+			particle = Instantiate(newLevelBarParticle);
 			
 			particle.transform.parent = nextMedalSprite.transform;
 			particle.transform.localPosition = new Vector3(0, 0, -3);

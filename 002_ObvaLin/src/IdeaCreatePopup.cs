@@ -209,12 +209,12 @@ namespace ObvaLin
 			
 			Transform boy = boyLwf.transform;
 			
-			GameObject particle = Instantiate(newLevelParticle) as GameObject;
+			GameObject particle = Instantiate(newLevelParticle);
 			
 			particle.transform.parent = iconSprite.transform;
 			
 			particle.transform.localPosition = new Vector3(0, 0, -3);
-			particle = Instantiate(newLevelBarParticle) as GameObject;
+			particle = Instantiate(newLevelBarParticle);
 
 			particle.transform.parent = boy;
 			particle.transform.localPosition = Vector3.zero;

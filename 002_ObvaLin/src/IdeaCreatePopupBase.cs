@@ -75,7 +75,7 @@ namespace ObvaLin
 		{
 			yield return StartCoroutine(WaitScaleEnd());
 			
-			GameObject particle = Instantiate(newLevelParticle) as GameObject;
+			GameObject particle = Instantiate(newLevelParticle);
 			
 			particle.transform.parent = iconSprite.transform;
 			particle.transform.localPosition = new Vector3(0, 0, -3);

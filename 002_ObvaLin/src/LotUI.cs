@@ -266,7 +266,7 @@ namespace ObvaLin
 
 					if (!this._sleepOverlay)
 					{
-						this._sleepOverlay = (LotUISleepOverlay)
+						this._sleepOverlay =
 							Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 						this._sleepOverlay.Configure(this);
 					}
@@ -327,7 +327,7 @@ namespace ObvaLin
 	            yield return null;
 	        }
             
-            this._upgradeOverlay = (LotUIUpgradeOverlay)Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
+            this._upgradeOverlay = Instantiate(MainGame.current.lotUIUpgradeOverlayPrototype);
             this._upgradeOverlay.Configure(this);
         }
 
@@ -375,7 +375,7 @@ namespace ObvaLin
 				}
 
 				Transform trans;
-			    var effect = (GameObject)Instantiate(manAppertEffect);
+			    var effect = Instantiate(manAppertEffect);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -640,7 +640,7 @@ namespace ObvaLin
         private IEnumerator AddCleanersAndOverlayCoroutine()
 	    {
 	        yield return StartCoroutine(AddCleanersCoroutine());
-	        this._sleepOverlay = (LotUISleepOverlay)Instantiate(MainGame.current.lotUISleepOverlayPrototype);
+	        this._sleepOverlay = Instantiate(MainGame.current.lotUISleepOverlayPrototype);
 	        this._sleepOverlay.Configure(this);
 	    }
 
@@ -674,7 +674,7 @@ namespace ObvaLin
 				}
 				
 				Transform trans;
-			    var effect = (GameObject)Instantiate(prefab);
+			    var effect = Instantiate(prefab);
 			    trans = effect.transform;
 
 			    trans.parent = man.transform;
@@ -730,7 +730,7 @@ namespace ObvaLin
                         break;
                     }
 
-                    var effect = (GameObject)Instantiate(MainGame.current.manAppearEffectPrototype);
+                    var effect = Instantiate(MainGame.current.manAppearEffectPrototype);
                     var trans = effect.transform;
                     trans.parent = this._peopleIslands[i].man.transform;
                     trans.localPosition = Vector3.zero;
@@ -911,7 +911,7 @@ namespace ObvaLin
 				        GameObject island_man = island.man.gameObject;
 
                         GameObject dropPearl =
-                            Instantiate(MainGame.current.dropPearlPrototype) as GameObject;
+                            Instantiate(MainGame.current.dropPearlPrototype);
                         dropPearl.transform.parent = island_man.transform.parent;
 
                         dropPearl.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,
@@ -929,7 +929,7 @@ namespace ObvaLin
 				            GameObject island_man = island.man.gameObject;
 
                             GameObject dropCoin =
-                                Instantiate(MainGame.current.dropCoinPrototype) as GameObject;
+                                Instantiate(MainGame.current.dropCoinPrototype);
                             dropCoin.transform.parent = island_man.transform.parent;
 
                             dropCoin.transform.position = new Vector3(island_man.transform.position.x, island_man.transform.position.y,

@@ -107,11 +107,11 @@ namespace ObvaLin
         public void UpdateCpm(Core.Lot lot)
         {
             //bubble
-            var bubble = (GameObject.Instantiate(SingletonBehaviour<MainGame>.current.manAppearEffectPrototype) as GameObject);
+            var bubble = GameObject.Instantiate(SingletonBehaviour<MainGame>.current.manAppearEffectPrototype);
             bubble.transform.parent = this.cpmLabel.transform;
             bubble.transform.localPosition = new Vector3(0, 0, -1);
 
-            var bubbleTimer = (GameObject.Instantiate(SingletonBehaviour<MainGame>.current.manAppearEffectPrototype) as GameObject);
+            var bubbleTimer = GameObject.Instantiate(SingletonBehaviour<MainGame>.current.manAppearEffectPrototype);
             bubbleTimer.transform.parent = this.workingCountdownLabel.transform;
             bubbleTimer.transform.localPosition = new Vector3(0, 0, -1);
 
@@ -144,7 +144,7 @@ namespace ObvaLin
             // StarSpace steps.
             position = Vector3.zero;
             position.x = -75;
-            Star star = (GameObject.Instantiate(starPrototype) as Star);
+            Star star = GameObject.Instantiate(starPrototype);
             _starsObj.Add(star.gameObject);
             var star_transform = star.transform;
             star_transform.parent = stars;
@@ -155,7 +155,7 @@ namespace ObvaLin
 
             for (int i = 0; i != 5; ++i)
             {
-                star = (GameObject.Instantiate(starPrototype) as Star);
+                star = GameObject.Instantiate(starPrototype);
                 _starsObj.Add(star.gameObject);
                 star_transform = star.transform;
                 star_transform.parent = stars;
@@ -257,7 +257,7 @@ namespace ObvaLin
                 // lit again.
                 if (needFlyOut && !aldreadySummonedThatCycle)//only one cycle, not even every circle
                 {
-                    CoinFlyOut coinFlyOut = (GameObject.Instantiate(SingletonBehaviour<MainGame>.current.coinFlyOutPrototype) as CoinFlyOut);
+                    CoinFlyOut coinFlyOut = GameObject.Instantiate(SingletonBehaviour<MainGame>.current.coinFlyOutPrototype);
 
                     coinFlyOut.transform.parent = flyOutParent;
                     coinFlyOut.transform.localPosition = Vector3.zero; 

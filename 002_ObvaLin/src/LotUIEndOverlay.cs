@@ -73,7 +73,7 @@ namespace ObvaLin
                 return;
             }
 
-            _popup = UnityEngine.Object.Instantiate(SingletonBehaviour<MainGame>.current.buildSelectPopupPrototype, new Vector3(0.0f, 0.0f, 55.0f), Quaternion.identity) as UnityEngine.Object;
+            _popup = UnityEngine.Object.Instantiate(SingletonBehaviour<MainGame>.current.buildSelectPopupPrototype, new Vector3(0.0f, 0.0f, 55.0f), Quaternion.identity);
             SingletonBehaviour<MainGame>.current.currentFullScreenPopup = _popup as PopupBase;
             
         }

@@ -73,7 +73,7 @@ namespace ObvaLin
             ObvaLin.Core.ManInfo man; //containet
             this._coreLot.IncreaseLevel(out man);//увеличиваем и получаем человечка
 
-            this._popupNewVisitor = UnityEngine.Object.Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity) as NewVisitorPopup;//Instantiate popup
+            this._popupNewVisitor = UnityEngine.Object.Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);//Instantiate popup
             this._popupNewVisitor.SetData(man);//give information about it
             // Below rewardFrom the popup simply closes; from rewardFrom on, a roulette spin is
             // rolled and its reward is granted now, before the wheel is shown.
@@ -104,7 +104,7 @@ namespace ObvaLin
             {
                 yield return null;
             }
-            _roulette = Instantiate(_roulettePrototype, new Vector3(0.0f, 0.0f, -5), Quaternion.identity) as Roulette;
+            _roulette = Instantiate(_roulettePrototype, new Vector3(0.0f, 0.0f, -5), Quaternion.identity);
             _roulette.SetSpin(ref _rouletteSpin);
             _roulette.okButton.Tap = this.RouleteCloseTap;
         }

@@ -323,7 +323,7 @@ namespace ObvaLin
             if (currentFullScreenPopup is MenuPopup && (currentFullScreenPopup as MenuPopup).isMainMenu) {
                 currentFullScreenPopup = null;
             } else {
-                currentFullScreenPopup = Instantiate(menuPopupPrototype, new Vector3(0f, 0f, 55f), Quaternion.identity) as MenuPopup;
+                currentFullScreenPopup = Instantiate(menuPopupPrototype, new Vector3(0f, 0f, 55f), Quaternion.identity);
             }
         }
         void OnBuyTap(PPButtonBase button)
@@ -397,7 +397,7 @@ namespace ObvaLin
 
         LotAreaUI CreateLot(int position, LotUIBase lot)
         {
-            LotAreaUI areaUI = Instantiate(lotUIPrototype) as LotAreaUI;
+            LotAreaUI areaUI = Instantiate(lotUIPrototype);
             Transform tr = areaUI.transform;
             tr.parent = lotContainer;
             // Areas are laid out left to right at a fixed 450-unit pitch per position.

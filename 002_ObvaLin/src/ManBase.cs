@@ -32,7 +32,7 @@ namespace ObvaLin
 
 		public static ManBase Create(GameObject prototype, ManIslandBase island, PPOpacityController opacityController, ManInfo manInfo)
 		{
-			var go = ( GameObject )Instantiate( prototype );
+			var go = Instantiate( prototype );
 			var man = go.GetComponent<ManBase>();
 			man.Configure( island, opacityController, manInfo );
 			return man;
@@ -40,7 +40,7 @@ namespace ObvaLin
 
         public static ManBase Create( string type, ManIslandBase island, PPOpacityController opacityController, ManInfo manInfo )
         {
-            var go = ( GameObject )Instantiate( ManLWF.prototype );
+            var go = Instantiate( ManLWF.prototype );
             var man = go.GetComponent<ManLWF>();
             // When manInfo is present, lwfName is left unchanged.
             if ( manInfo == null ) {
@@ -91,7 +91,7 @@ namespace ObvaLin
 		public void OnManTap( PPButtonBase baseButton )
 		{
 			if ( _manInfo != null ) {
-				var popup = ( NewVisitorPopup )Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype,
+				var popup = Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype,
 					new Vector3( 0, 0, 20 ), Quaternion.identity );
 				popup.SetData( _manInfo );
 				popup.closeButton.Tap = popup.Close;
@@ -164,7 +164,7 @@ namespace ObvaLin
 
 			// Recomputes _bubblePosition from the stored value before the new bubble is placed.
 			SetBubblePosition( _bubblePosition, false );
-			ManBubble bubble = ( ManBubble )Instantiate( _bubblePrototype );
+			ManBubble bubble = Instantiate( _bubblePrototype );
 			bubble.isFixed = config.isFixed;
 			Transform bubbleTransform = bubble.transform;
 			bubbleTransform.parent = transform;

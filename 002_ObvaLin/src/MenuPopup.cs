@@ -55,17 +55,17 @@ public class MenuPopup : RolloutPopup {
 		ClosePopup();
 		// Each sub-menu replaces this popup and becomes the full-screen popup at the same depth,
 		// 55.
-		MainGame.current.currentFullScreenPopup = Instantiate (settingsPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity) as MenuPopup;
+		MainGame.current.currentFullScreenPopup = Instantiate (settingsPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity);
 	}
 
 	public void OnNotificationsTap (PPButtonBase b) {
 		ClosePopup();
-		MainGame.current.currentFullScreenPopup = Instantiate (notificPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity) as MenuPopup;
+		MainGame.current.currentFullScreenPopup = Instantiate (notificPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity);
 	}
 
 	public void OnAuthorsTap (PPButtonBase b) {
 		ClosePopup();
-		MainGame.current.currentFullScreenPopup = Instantiate (authorsPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity) as MenuPopup;
+		MainGame.current.currentFullScreenPopup = Instantiate (authorsPopupPrototype, new Vector3 (0.0f, 0.0f, 55.0f), Quaternion.identity);
 	}
 }
 

@@ -62,7 +62,7 @@ namespace ObvaLin
             // popup.
             if (GlobalSingleton<GameCore>.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
             {
-                AnimationRightLeftMove movingRightArrow = Instantiate(MainGame.current.tutorial.movingArrowRightPrototype) as AnimationRightLeftMove;
+                AnimationRightLeftMove movingRightArrow = Instantiate(MainGame.current.tutorial.movingArrowRightPrototype);
                 movingRightArrow.transform.parent = tutorialArrowSpot.transform;
                 movingRightArrow.transform.localPosition = Vector3.zero;
                 StartCoroutine(movingRightArrow.StartAnimation(0.0f));
@@ -104,7 +104,7 @@ namespace ObvaLin
         {
             // Closes first so the hat popup becomes the only full-screen popup.
             Close();
-            var hatPopup = (HatPopup)Instantiate(MainGame.current.hatPopupPrototype, new Vector3(0f, 0f, 55.0f), Quaternion.identity);
+            var hatPopup = Instantiate(MainGame.current.hatPopupPrototype, new Vector3(0f, 0f, 55.0f), Quaternion.identity);
             hatPopup.manInfo = _manInfo;
             MainGame.current.currentFullScreenPopup = hatPopup;
         }

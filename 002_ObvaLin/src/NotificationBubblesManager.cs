@@ -73,7 +73,7 @@ namespace ObvaLin {
 			{
 				if(!_generalCleanBubble)
 				{
-					_generalCleanBubble = Instantiate(generalCleanBubblePrototype) as PPSpriteButton;
+					_generalCleanBubble = Instantiate(generalCleanBubblePrototype);
 					_generalCleanBubble.Tap = GeneralCleanTap;
 					// One countdown per bubble; it ends once the bubble's text is destroyed.
 					StartCoroutine(CountdownCoroutine(_generalCleanBubble.GetComponentInChildren<PPTextMesh>()));
@@ -168,7 +168,7 @@ namespace ObvaLin {
             {
                 if (!_cleanBubble)
                 {
-                    _cleanBubble = Instantiate(cleanBubblePrototype) as PPSpriteButton;
+                    _cleanBubble = Instantiate(cleanBubblePrototype);
                     _cleanBubble.Tap = CleanTap;
                 }
                 _cleanBubble.transform.parent = spotsTransforms[_spotIndex];
@@ -181,7 +181,7 @@ namespace ObvaLin {
             {
                 if (!_buildBubble)
                 {
-                    _buildBubble = Instantiate(buildBubblePrototype) as PPSpriteButton;
+                    _buildBubble = Instantiate(buildBubblePrototype);
                     _buildBubble.Tap = BuildTap;
                     _buildBubbleAnimation = _buildBubble.GetComponent<AnimateionScaleWithPause>();
                 }
@@ -195,7 +195,7 @@ namespace ObvaLin {
             {
                 if (!_upgradeBubble)
                 {
-                    _upgradeBubble = Instantiate(upgradeBubblePrototype) as PPSpriteButton;
+                    _upgradeBubble = Instantiate(upgradeBubblePrototype);
                     _upgradeBubble.Tap = UpgradeTap;
                 }
                 _upgradeBubble.transform.parent = spotsTransforms[_spotIndex];
@@ -213,7 +213,7 @@ namespace ObvaLin {
             {
                 if (!_carBubble)
                 {
-                    _carBubble = Instantiate(carBubblePrototype) as PPSpriteButton;
+                    _carBubble = Instantiate(carBubblePrototype);
                     _carBubble.Tap = CarTap;
                 }
                 _carBubble.transform.parent = spotsTransforms[_spotIndex];

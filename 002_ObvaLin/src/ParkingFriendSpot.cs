@@ -147,7 +147,7 @@ namespace ObvaLin
             // A pearl is only offered for a friend who has not been collected yet.
             if (!GlobalSingleton<ObvaLin.Core.GameCore>.current.socialData.IsFriendCollected(friend.media, friend.id))
             {
-                ParkingPearl pearl = (ParkingPearl)Instantiate(base.GetComponentInParent<ParkingLotUI>().parkingPearlPrototype);
+                ParkingPearl pearl = Instantiate(base.GetComponentInParent<ParkingLotUI>().parkingPearlPrototype);
                 pearl.friendMedia = friend.media;
                 pearl.friendId = friend.id;
                 pearl.transform.parent = pearlSpot.transform;
@@ -186,7 +186,7 @@ namespace ObvaLin
                 {
                     Destroy(_car);
                 }
-                GameObject car = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + newCarName));
+                GameObject car = Instantiate(Resources.Load<GameObject>("Cars/" + newCarName));
                 car.transform.parent = carSpot;
                 car.transform.localPosition = Vector3.zero;
                 car.transform.localScale = Vector3.one;
@@ -307,7 +307,7 @@ namespace ObvaLin
                 yield break;
             }
             GameObject car;
-            old = car = (GameObject)Instantiate(Resources.Load<GameObject>("Cars/" + prefabName));
+            old = car = Instantiate(Resources.Load<GameObject>("Cars/" + prefabName));
             _car = car;
             car.transform.parent = carSpot;
             car.transform.localPosition = Vector3.zero;

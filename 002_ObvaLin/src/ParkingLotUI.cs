@@ -109,7 +109,7 @@ namespace ObvaLin
       }
 
       var carPrototype = Resources.Load<GameObject>("Cars/" + car.prefabName);
-      _carObject = Instantiate(carPrototype) as GameObject;
+      _carObject = Instantiate(carPrototype);
       _carObject.transform.parent = carSpot;
       _carObject.transform.localPosition = Vector3.zero;
     }
@@ -139,7 +139,7 @@ namespace ObvaLin
       _carObject = null;
 
       var carPrototype = Resources.Load<GameObject>("Cars/" + car.prefabName);
-      _carObject = Instantiate(carPrototype) as GameObject;
+      _carObject = Instantiate(carPrototype);
       _carObject.transform.parent = carSpot;
       _carObject.transform.localPosition = Vector3.zero;
       _carObject.transform.localScale = Vector3.one;
@@ -175,7 +175,7 @@ namespace ObvaLin
       if (_anna.bubble.opacity < 1)
         return;
 
-      var particle = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.addMoneyParticle) as GameObject;
+      var particle = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.addMoneyParticle);
       particle.transform.parent = SingletonBehaviour<MainGame>.current.coinsObject.transform;
       particle.transform.localPosition = SingletonBehaviour<MainGame>.current
         .tutorial.addMoneyParticle.transform.localPosition;
@@ -205,7 +205,7 @@ namespace ObvaLin
 
     public System.Collections.IEnumerator ShowAnna(int goldAmount)
     {
-      _anna = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.AnnaPrototype) as TutorialPop;
+      _anna = Instantiate(SingletonBehaviour<MainGame>.current.tutorial.AnnaPrototype);
       _anna.transform.parent = SingletonBehaviour<MainGame>.current.tutorial.parentObj;
       // The position is reapplied during the fade-in and once more afterwards, so the host stays
       // at the tutorial end point for the whole animation.
@@ -607,7 +607,7 @@ namespace ObvaLin
 
     void OnManTap(PPButtonBase button)
     {
-      var popup = (NewVisitorPopup)Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype,
+      var popup = Instantiate(SingletonBehaviour<MainGame>.current.newVisitorPopupPrototype,
         new Vector3(0, 0, 20), Quaternion.identity);
 
       popup.SetData(new ManInfo(Localization.GetMessage("Main.Man.Jack.Name"),

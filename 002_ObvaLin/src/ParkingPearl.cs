@@ -46,7 +46,7 @@ namespace ObvaLin
 
     public IEnumerator Gather()
     {
-      var particle = Instantiate(gatherParticle) as GameObject;
+      var particle = Instantiate(gatherParticle);
       particle.transform.parent = transform;
       particle.transform.localPosition = new Vector3(0, 0, -2);
       particle.transform.localScale = gatherParticle.transform.localScale;

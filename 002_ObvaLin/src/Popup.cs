@@ -27,7 +27,7 @@ namespace ObvaLin
 
         public static Popup Spawn(Popup prototype)
         {
-            var p = (Popup)Instantiate(prototype, Vector3.zero, Quaternion.identity);
+            var p = Instantiate(prototype, Vector3.zero, Quaternion.identity);
             p._autoSetZ = true;
             p.gameObject.SetActive(true);
             return p;

@@ -54,7 +54,7 @@ namespace ObvaLin
 		protected override void OnClose()
 		{
 			base.OnClose();
-			MainGame.current.currentFullScreenPopup = (PopupBase) Instantiate(MainGame.current.hatPopupPrototype, new Vector3(0, 0, 55f), Quaternion.identity);
+			MainGame.current.currentFullScreenPopup = Instantiate(MainGame.current.hatPopupPrototype, new Vector3(0, 0, 55f), Quaternion.identity);
 			(MainGame.current.currentFullScreenPopup as HatPopup).manInfo = manInfoFromLastPopup;
 		}
 	}

@@ -22,7 +22,7 @@ namespace ObvaLin
 		{
 			// The sprite bundle's name is passed as the visitor type.
 			var info = new Core.ManInfo(manName, profession, hobbies,spritebundle.name);
-			var newVisitorPopup = (NewVisitorPopup) Instantiate(
+			var newVisitorPopup = Instantiate(
 				MainGame.current.newVisitorPopupPrototype
 				, new Vector3(0, 0, 20f)
 				, Quaternion.identity);

@@ -117,7 +117,7 @@ namespace ObvaLin
 
 			for(int i = 0; i < _maxNum; ++i)
 			{
-				PPSprite  clone = ((PPSprite)Instantiate(uiJob.dotPrototype));
+				PPSprite  clone = Instantiate(uiJob.dotPrototype);
 				clone.gameObject.transform.parent = gameObject.transform;
 				clone.gameObject.transform.localScale = Vector3.one;
 				clone.gameObject.transform.localPosition = Vector3.zero;

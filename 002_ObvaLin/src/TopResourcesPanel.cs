@@ -40,26 +40,26 @@ namespace ObvaLin
             // A particle is added only to resources that either hat costs more than zero of.
             if (Mathf.Max(hatMan.shellsCost, hatWoman.shellsCost) > 0)
             {
-                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle);
                 // Parented to the counter label and placed at the prefab's own local offset.
                 particle.transform.parent = shellCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
             if (Mathf.Max(hatMan.starsCost, hatWoman.starsCost) > 0)
             {
-                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle);
                 particle.transform.parent = starCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
             if (Mathf.Max(hatMan.turtleCost, hatWoman.turtleCost) > 0)
             {
-                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle);
                 particle.transform.parent = turtleCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }
             if (Mathf.Max(hatMan.amberCost, hatWoman.amberCost) > 0)
             {
-                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle) as GameObject;
+                GameObject particle = Instantiate(MainGame.current.tutorial.addMoneyParticle);
                 particle.transform.parent = amberCount.transform;
                 particle.transform.localPosition = MainGame.current.tutorial.addMoneyParticle.transform.localPosition;
             }

@@ -82,7 +82,7 @@ namespace ObvaLin
 		public IEnumerator SummonAnna()
 		{
 			_bubbleIsAnimating = true;
-			anna = Instantiate (AnnaPrototype) as TutorialPop;
+			anna = Instantiate (AnnaPrototype);
 			anna.transform.parent = parentObj;
 			anna.transform.localPosition = new Vector3(xSpawnPoint, yEndPoint, zSpawnPoint);
 			AddFade(anna.transform);
@@ -229,7 +229,7 @@ namespace ObvaLin
 					var manLwfs = lastLotUi.GetComponentsInChildren<ManLWF>();
 					foreach (var man in manLwfs)
 					{
-						var arrow = Instantiate (movingArrowUpPrototype) as AnimationUpDownMove;
+						var arrow = Instantiate (movingArrowUpPrototype);
 						arrow.transform.parent = man.transform;
 						arrow.transform.localPosition = new Vector3 (0, 100, -3);
 						StartCoroutine(arrow.StartAnimation (0f));
@@ -288,7 +288,7 @@ namespace ObvaLin
 					if (spotSwipe != null) 
 					{
 						
-						_finger = Instantiate (fingerPrototype) as AnimationSwipeFinger;
+						_finger = Instantiate (fingerPrototype);
 						_finger.sprite.opacity = 0;
 						_finger.transform.parent = spotSwipe.transform;
 						_finger.transform.localPosition = Vector3.zero;
@@ -365,7 +365,7 @@ namespace ObvaLin
 					if (spotClean != null) 
 					{
 
-						_arrow = Instantiate (movingArrowRightPrototype) as AnimationRightLeftMove;
+						_arrow = Instantiate (movingArrowRightPrototype);
 						_arrow.transform.parent = spotClean.transform;
 						_arrow.transform.localPosition = Vector3.zero;
 						StartCoroutine (_arrow.StartAnimation (0f));
@@ -395,7 +395,7 @@ namespace ObvaLin
 					var spotBuild = GameObject.Find ("ArrowSpotBuild");
 					if (spotBuild != null) 
 					{
-						_arrow = Instantiate (movingArrowRightPrototype) as AnimationRightLeftMove;
+						_arrow = Instantiate (movingArrowRightPrototype);
 						_arrow.transform.parent = spotBuild.transform;
 						_arrow.transform.localPosition = Vector3.zero;
 						StartCoroutine (_arrow.StartAnimation (0f));

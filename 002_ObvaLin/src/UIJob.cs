@@ -241,7 +241,7 @@ namespace ObvaLin
 				}
 				else
 				{
-					GameEndPopup popup = (GameEndPopup)Instantiate(gameEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
+					GameEndPopup popup = Instantiate(gameEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
 					popup.gameObject.SetActive(true);
 
 					keepSearchingCoins.opacity = 0f;
@@ -250,7 +250,7 @@ namespace ObvaLin
 			}
 			else
 			{
-				AttempsEndPopup popup = (AttempsEndPopup)Instantiate(attemptsEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
+				AttempsEndPopup popup = Instantiate(attemptsEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
 				popup.gameObject.SetActive(true);
 				popup.events.AddEventListener(AttempsEndPopup.AttemptsEndPopupClose, ShowLeftSlotsAndEnd);
 			}
@@ -301,7 +301,7 @@ namespace ObvaLin
 
 			yield return new WaitForSeconds(2);
 
-			GameEndPopup popup = (GameEndPopup)Instantiate(gameEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
+			GameEndPopup popup = Instantiate(gameEndPopupPrototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
 			popup.gameObject.SetActive(true);
 
 			keepSearchingCoins.opacity = 0f;
@@ -572,7 +572,7 @@ namespace ObvaLin
 				// The popup opens 0.1 s before the gathered cells arrive.
 				yield return new WaitForSeconds(gatherTravelTime - 0.1f);
 
-				IdeaCreatePopupBase popup = (IdeaCreatePopupBase)Instantiate(prototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
+				IdeaCreatePopupBase popup = Instantiate(prototype, new Vector3(0f, 0f, -6f), Quaternion.identity);
 				popup.SetData(ref data);
 				popup.gameObject.SetActive(true);
 				popup.SetItem(itemCollected);
@@ -666,7 +666,7 @@ namespace ObvaLin
 			float scaleValue = 2;
 			float opacityValue = 0.5f;
 			float maxScale = 2;
-			PPTextMesh clone = Instantiate(attemptsText) as PPTextMesh;
+			PPTextMesh clone = Instantiate(attemptsText);
 			clone.gameObject.transform.parent = attemptsText.transform.parent;
 			clone.gameObject.transform.localScale = Vector3.one;
 			clone.gameObject.transform.localPosition = new Vector3(attemptsText.transform.localPosition.x, attemptsText.transform.localPosition.y, -5);

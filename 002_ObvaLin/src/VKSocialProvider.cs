@@ -179,7 +179,7 @@ namespace ObvaLin
 		
 		public override bool CreateSettingsLabel(Transform parent, PPOpacityController opacityController)
 		{
-			GameObject buttonObj = (GameObject)UnityEngine.Object.Instantiate(
+			GameObject buttonObj = UnityEngine.Object.Instantiate(
 				UnityEngine.Resources.Load<GameObject>("Social/VKSettingsButtonLabel"));
 			
 			Transform t = buttonObj.transform;
@@ -195,7 +195,7 @@ namespace ObvaLin
 		
 		public override MenuPopup ShowSettingsUI()
 		{
-			return (MenuPopup)UnityEngine.Object.Instantiate(
+			return UnityEngine.Object.Instantiate(
 				UnityEngine.Resources.Load<VKSettingsPopup>("Social/VKSettingsPopup"));
 		}
 		

@@ -109,7 +109,7 @@ namespace ObvaLin
 
 		private IEnumerator UnlockCoroutine()
 		{
-			var popup = (ZoneSelectUnlockPopup) Instantiate(this._popup.unlockPopupPrototype
+			var popup = Instantiate(this._popup.unlockPopupPrototype
 				, new Vector3(0, 0, 20f), Quaternion.identity);
 			popup.zone = this._zone;
 

@@ -61,7 +61,7 @@ namespace ObvaLin
 				}
 				else
 				{
-					var	b=(ZoneSelectLockedBlock)Instantiate(lockedBlockPrototype);
+					var	b=Instantiate(lockedBlockPrototype);
 					
 					b.Configure(i);
 					lastTransform=b.transform;
@@ -96,7 +96,7 @@ namespace ObvaLin
 			// block.
 			if(i < 5)
 			{
-				var	b=(ZoneSelectBlock)Instantiate(blockPrototype);
+				var	b=Instantiate(blockPrototype);
 				
 				if(i==0)
 				{
@@ -110,7 +110,7 @@ namespace ObvaLin
 			}
 			else
 			{
-				var	b=(ZoneSelectMedalsBlock)Instantiate(medalsBlockProtype);
+				var	b=Instantiate(medalsBlockProtype);
 				
 				b.Configure(this,zone);
 				lastTransform=b.transform;
