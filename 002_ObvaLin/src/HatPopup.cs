@@ -24,7 +24,7 @@ namespace ObvaLin
             // Moves the top part 2 units nearer the camera so it draws over the rows.
             localPosition.z -= 2f;
             this.top.transform.localPosition = localPosition;
-            this.buyResButton.Tap = new Action<PPButtonBase>(this.OnBuyResTap);
+            this.buyResButton.Tap = this.OnBuyResTap;
             Vector3 blockPosition = Vector3.zero;
             List<ObvaLin.GameData.Tables.Hat> hatList = new List<ObvaLin.GameData.Tables.Hat>(ObvaLin.GameData.Tables.hats);
             hatList.Sort((x, y) => x.level.CompareTo(y.level));
@@ -38,7 +38,7 @@ namespace ObvaLin
             this._slots = new Transform[hatList.Count];
             for (int index = 0; index < hatList.Count; ++index)
             {
-                HatPopupBlock hatPopupBlock = (HatPopupBlock)UnityEngine.Object.Instantiate((UnityEngine.Object)this.blockPrototype);
+                HatPopupBlock hatPopupBlock = UnityEngine.Object.Instantiate(this.blockPrototype);
                 hatPopupBlock.Configure(this, hatList[index], this.manInfo);
                 Transform blockTransform = hatPopupBlock.transform;
                 blockTransform.parent = this.blockContainer;
@@ -62,14 +62,14 @@ namespace ObvaLin
             if (GameCore.current.tutorialData.stage == Tutorial.TUTORIAL_HATS)
                 return;
             this.Close();
-            MainGame.current.currentFullScreenPopup = (PopupBase)UnityEngine.Object.Instantiate((UnityEngine.Object)this.resourceBuyPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
+            MainGame.current.currentFullScreenPopup = UnityEngine.Object.Instantiate(this.resourceBuyPopupPrototype, new Vector3(0.0f, 0.0f, 55f), Quaternion.identity);
             (MainGame.current.currentFullScreenPopup as ResourceBuyPopup).manInfoFromLastPopup = this.manInfo;
         }
 
         protected override void OnOpen()
         {
             this.isLocked = false;
-            this.closeButton.Tap = new Action<PPButtonBase>(this.OnCloseTap);
+            this.closeButton.Tap = this.OnCloseTap;
         }
 
         private void OnCloseTap(PPButtonBase obj)
