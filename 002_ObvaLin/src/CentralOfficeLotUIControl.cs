@@ -27,7 +27,7 @@ namespace ObvaLin
             MainGame current = MainGame.current;
             // Horizontal half-width of the camera view plus a 300 margin, so t = 1 puts the strip
             // fully off screen; e.g. size 320 at aspect 1.5 gives 480 + 300 = 780.
-            this._controlOffset = current.worldCamera.orthographicSize * current.worldCamera.aspect + 300f;
+            this._controlOffset = current.worldCamera.orthographicSize * current.worldCamera.aspect + MainGameScroller.ExtraHorizontalControlOffset;
             // Subscribes only to lots existing at this moment; lots added later never update the
             // clean button through this listener.
             for (int i = 0; i < GameCore.current.lots.Count; i++)

@@ -32,7 +32,7 @@ namespace ObvaLin
             MainGame mainGame = MainGame.current;
             // This is the offset for Position, a half-view width plus 300. For example, size 384
             // and aspect 1.5 give 876.
-            _controlOffset = mainGame.worldCamera.orthographicSize * mainGame.worldCamera.aspect + 300;
+            _controlOffset = mainGame.worldCamera.orthographicSize * mainGame.worldCamera.aspect + MainGameScroller.ExtraHorizontalControlOffset;
             OnCarLevelChange(GlobalSingleton<GameCore>.current);
 
             // This subscribes on every Configure call; the event holds each listener once, so a
